@@ -1,0 +1,31 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class BendingSegment
+{
+   public Transform firstTransform;
+   public Transform lastTransform;
+
+   public float bendingMultiplier = 0.6f;
+
+   public float maxAngleDifference = 30f;
+   public float maxBendingAngle = 80f;
+   public float responsiveness = 5f;
+   public float thresholdAngleDifference;
+
+   internal float angleH;
+   internal float angleV;
+   internal Vector3 dirUp;
+   internal Vector3 referenceLookDir;
+   internal Vector3 referenceUpDir;
+   internal int chainLength;
+   internal Quaternion[] origRotations;
+}
+
+[Serializable]
+public class NonAffectedJoints
+{
+   public Transform joint;
+   public float effect;
+}

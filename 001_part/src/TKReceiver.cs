@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Base for devices that raise activate and deactivate events, passing the source transform to
+/// listeners.
+/// </summary>
+public abstract class TKReceiver : MonoBehaviour 
+{
+	private void Start ()
+	{
+	}
+	
+	private void Update ()
+	{
+	}
+	
+	public delegate void EventDelegate(Transform ev);
+  public event EventDelegate OnActivate;
+	public event EventDelegate OnDeactivate;
+	/// <summary>
+	/// Raises OnActivate only when at least one listener is attached.
+	/// </summary>
+	public virtual void OnActivated(Transform ev)
+	{
+		if (OnActivate != null)
+			OnActivate(ev);
+	}
+	
+	public virtual void OnDeactivated(Transform ev)
+	{
+		if (OnDeactivate != null)
+			OnDeactivate(ev);
+	}
+}
