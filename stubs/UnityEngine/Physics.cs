@@ -1,0 +1,480 @@
+// Stand-in for the Unity engine's physics, kept plain: every collider is an axis-aligned box,
+// bodies move by their velocity and rest on solid boxes, overlaps raise trigger and collision
+// messages, raycasts hit the nearest box. Written for this project from its callers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	[Flags]
+	public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	[Flags]
+	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+	public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+	public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
+
+	public class PhysicMaterial : Object { public float dynamicFriction, staticFriction, bounciness; }
+
+	public class Collider : Component
+	{
+		bool _enabled = true;
+		public bool enabled { get { return _enabled; } set { _enabled = value; } }
+		public bool isTrigger;
+		public PhysicMaterial material;
+		public PhysicMaterial sharedMaterial;
+		public Rigidbody attachedRigidbody
+		{
+			get { for (Transform t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody>(); if (rb != null) return rb; } return null; }
+		}
+		internal virtual Bounds LocalBox() { return new Bounds(Vector3.zero, Vector3.one); }
+		public Bounds bounds
+		{
+			get
+			{
+				Bounds local = LocalBox();
+				Vector3 min = local.min, max = local.max;
+				Bounds b = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+				for (int i = 0; i < 8; i++)
+				{
+					b.Encapsulate(transform.TransformPoint(new Vector3((i & 1) == 0 ? min.x : max.x, (i & 2) == 0 ? min.y : max.y, (i & 4) == 0 ? min.z : max.z)));
+				}
+				return b;
+			}
+		}
+		public Vector3 ClosestPointOnBounds(Vector3 p)
+		{
+			Bounds b = bounds;
+			return Vector3.Min(Vector3.Max(p, b.min), b.max);
+		}
+		public bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Physics.RayBox(this, ray, distance, 0f, out hit); }
+		internal bool Live { get { return _enabled && !destroyed && go.activeInHierarchy; } }
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public Vector3 size = Vector3.one;
+		internal override Bounds LocalBox() { return new Bounds(center, size); }
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public float radius = 0.5f;
+		internal override Bounds LocalBox() { return new Bounds(center, Vector3.one * radius * 2f); }
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public float radius = 0.5f;
+		public float height = 2f;
+		internal override Bounds LocalBox() { return new Bounds(center, new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f)); }
+	}
+
+	public class MeshCollider : BoxCollider { public bool convex; }
+
+	public class CharacterController : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public float radius = 0.5f;
+		public float height = 2f;
+		public float slopeLimit = 45f;
+		public float stepOffset = 0.3f;
+		public bool detectCollisions = true;
+		public Vector3 velocity { get; private set; }
+		public bool isGrounded { get; private set; }
+		public CollisionFlags collisionFlags { get; private set; }
+		internal override Bounds LocalBox() { return new Bounds(center, new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f)); }
+		// The controller is an upright box that does not turn with its object.
+		internal Bounds Box()
+		{
+			Vector3 s = transform.lossyScale;
+			Bounds l = LocalBox();
+			return new Bounds(transform.position + Vector3.Scale(l.center, s), Vector3.Scale(l.size, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z))));
+		}
+
+		public CollisionFlags Move(Vector3 motion)
+		{
+			Vector3 start = transform.position;
+			CollisionFlags flags = CollisionFlags.None;
+			var hits = new List<ControllerColliderHit>();
+			foreach (int axis in new[] { 1, 0, 2 })
+			{
+				float d = motion[axis];
+				if (d == 0f) continue;
+				Bounds box = Box();
+				Collider blocker = null;
+				foreach (var c in Physics.Solids(this))
+				{
+					Bounds o = c.bounds;
+					if (Physics.Overlap(box, o, -1e-4f)) continue; // already inside: never stuck
+					Bounds moved = box;
+					moved.center += Axis(axis) * d;
+					if (!Physics.Overlap(moved, o, -1e-4f)) continue;
+					float allowed = d > 0 ? o.min[axis] - box.max[axis] : o.max[axis] - box.min[axis];
+					if (Mathf.Abs(allowed) <= Mathf.Abs(d)) { d = allowed; blocker = c; }
+				}
+				Vector3 p = transform.position;
+				p[axis] += d;
+				transform.position = p;
+				if (blocker != null)
+				{
+					if (axis == 1) flags |= motion.y < 0 ? CollisionFlags.Below : CollisionFlags.Above;
+					else flags |= CollisionFlags.Sides;
+					Vector3 normal = -Axis(axis) * Mathf.Sign(motion[axis]);
+					hits.Add(new ControllerColliderHit
+					{
+						controller = this, collider = blocker, normal = normal, moveDirection = motion.normalized, moveLength = motion.magnitude,
+						point = blocker.ClosestPointOnBounds(transform.position)
+					});
+				}
+			}
+			velocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
+			collisionFlags = flags;
+			isGrounded = (flags & CollisionFlags.Below) != 0;
+			foreach (var h in hits) Scene.Message(gameObject, "OnControllerColliderHit", h);
+			return flags;
+		}
+		public bool SimpleMove(Vector3 speed) { Move((speed + Physics.gravity) * Time.deltaTime); return isGrounded; }
+		static Vector3 Axis(int i) { return i == 0 ? Vector3.right : (i == 1 ? Vector3.up : Vector3.forward); }
+	}
+
+	public class ControllerColliderHit
+	{
+		public CharacterController controller { get; internal set; }
+		public Collider collider { get; internal set; }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+		public Vector3 point { get; internal set; }
+		public Vector3 normal { get; internal set; }
+		public Vector3 moveDirection { get; internal set; }
+		public float moveLength { get; internal set; }
+	}
+
+	public struct ContactPoint
+	{
+		public Vector3 point { get; internal set; }
+		public Vector3 normal { get; internal set; }
+		public Collider thisCollider { get; internal set; }
+		public Collider otherCollider { get; internal set; }
+	}
+
+	public class Collision
+	{
+		public Collider collider { get; internal set; }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+		public Vector3 relativeVelocity { get; internal set; }
+		public ContactPoint[] contacts { get; internal set; }
+	}
+
+	public class Rigidbody : Component
+	{
+		public float mass = 1f;
+		public float drag;
+		public float angularDrag = 0.05f;
+		public bool useGravity = true;
+		public bool isKinematic;
+		public bool freezeRotation;
+		public bool detectCollisions = true;
+		public Vector3 velocity;
+		public Vector3 angularVelocity;
+		public RigidbodyConstraints constraints;
+		public RigidbodyInterpolation interpolation;
+		public CollisionDetectionMode collisionDetectionMode;
+		bool _sleeping;
+
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public void MovePosition(Vector3 p) { transform.position = p; }
+		public void MoveRotation(Quaternion r) { transform.rotation = r; }
+		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			if (isKinematic) return;
+			switch (mode)
+			{
+				case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
+				case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
+				case ForceMode.Impulse: velocity += force / mass; break;
+				default: velocity += force; break;
+			}
+			_sleeping = false;
+		}
+		public void AddTorque(Vector3 torque) { }
+		public void AddTorque(Vector3 torque, ForceMode mode) { }
+		public void AddExplosionForce(float force, Vector3 position, float radius)
+		{
+			Vector3 d = transform.position - position;
+			if (d.magnitude <= radius) AddForce(d.normalized * force, ForceMode.Impulse);
+		}
+		public void Sleep() { _sleeping = true; velocity = Vector3.zero; }
+		public void WakeUp() { _sleeping = false; }
+		public bool IsSleeping() { return _sleeping; }
+
+		internal void Step(float dt)
+		{
+			if (isKinematic || destroyed || !go.activeInHierarchy) return;
+			if (useGravity) velocity += Physics.gravity * dt;
+			if (drag > 0f) velocity *= Mathf.Max(0f, 1f - drag * dt);
+			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0;
+			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0;
+			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
+			Collider[] own = go.GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger).ToArray();
+			if (own.Length == 0) { transform.position += velocity * dt; return; }
+			for (int axis = 0; axis < 3; axis++)
+			{
+				float d = velocity[axis] * dt;
+				if (d == 0f) continue;
+				float allowed = d;
+				foreach (var mine in own)
+				{
+					Bounds box = mine.bounds;
+					foreach (var c in Physics.Solids(mine))
+					{
+						if (c.transform.IsChildOf(transform)) continue;
+						Bounds o = c.bounds;
+						if (Physics.Overlap(box, o, -1e-4f)) continue;
+						Bounds moved = box;
+						Vector3 shift = Vector3.zero; shift[axis] = allowed;
+						moved.center += shift;
+						if (!Physics.Overlap(moved, o, -1e-4f)) continue;
+						allowed = d > 0 ? Mathf.Max(0f, o.min[axis] - box.max[axis]) : Mathf.Min(0f, o.max[axis] - box.min[axis]);
+					}
+				}
+				Vector3 p = transform.position;
+				p[axis] += allowed;
+				transform.position = p;
+				if (allowed != d) { Vector3 v = velocity; v[axis] = 0f; velocity = v; }
+			}
+		}
+	}
+
+	public class Joint : Component
+	{
+		public Rigidbody connectedBody;
+		public float breakForce = float.PositiveInfinity;
+		public float breakTorque = float.PositiveInfinity;
+		public Vector3 anchor;
+		public Vector3 axis = Vector3.right;
+	}
+	public class FixedJoint : Joint { }
+	public class HingeJoint : Joint { }
+	public class SpringJoint : Joint { public float spring, damper; }
+	public class ConfigurableJoint : Joint { }
+	public class CharacterJoint : Joint { }
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+	}
+
+	public struct LayerMask
+	{
+		static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player", "Moveable", "Flammable" };
+		public int value;
+		public static implicit operator int(LayerMask m) { return m.value; }
+		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+		public static int NameToLayer(string name) { return Array.IndexOf(_names, name); }
+		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Length ? _names[layer] : ""; }
+		public static int GetMask(params string[] names) { int m = 0; foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+	}
+
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = ~(1 << 2);
+		public const int IgnoreRaycastLayer = 1 << 2;
+		public const int AllLayers = ~0;
+		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		static readonly HashSet<(int, int)> _ignored = new HashSet<(int, int)>();
+		static Dictionary<(Collider, Collider), bool> _contacts = new Dictionary<(Collider, Collider), bool>();
+
+		internal static void Reset() { _ignored.Clear(); _contacts.Clear(); gravity = new Vector3(0f, -9.81f, 0f); }
+
+		internal static bool Overlap(Bounds a, Bounds b, float eps)
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				if (a.min[i] > b.max[i] + eps || a.max[i] < b.min[i] - eps) return false;
+			}
+			return true;
+		}
+
+		internal static IEnumerable<Collider> All()
+		{
+			return Scene.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.Live).ToList();
+		}
+
+		// Solid boxes another collider can bump into: not triggers, not on the same object.
+		internal static IEnumerable<Collider> Solids(Collider self)
+		{
+			return All().Where(c => !c.isTrigger && c.go != self.go && !Ignored(self, c));
+		}
+
+		static bool Ignored(Collider a, Collider b)
+		{
+			int x = a.GetInstanceID(), y = b.GetInstanceID();
+			return _ignored.Contains((Math.Min(x, y), Math.Max(x, y)));
+		}
+		public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
+		public static void IgnoreCollision(Collider a, Collider b, bool ignore)
+		{
+			int x = a.GetInstanceID(), y = b.GetInstanceID();
+			var key = (Math.Min(x, y), Math.Max(x, y));
+			if (ignore) _ignored.Add(key); else _ignored.Remove(key);
+		}
+
+		// One physics step: bodies move and rest, then overlaps raise their messages.
+		internal static void Step(float dt)
+		{
+			foreach (var rb in Scene.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Rigidbody>().ToList()) rb.Step(dt);
+			var now = new Dictionary<(Collider, Collider), bool>();
+			var all = All().ToList();
+			for (int i = 0; i < all.Count; i++)
+			{
+				for (int j = i + 1; j < all.Count; j++)
+				{
+					Collider a = all[i], b = all[j];
+					if (a.go == b.go || Ignored(a, b)) continue;
+					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					if (ra != null && ra == rb) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					bool bodyA = ra != null || a is CharacterController, bodyB = rb != null || b is CharacterController;
+					if (trigger ? !(bodyA || bodyB) : (ra == null && rb == null)) continue;
+					if (!Overlap(a.bounds, b.bounds, trigger ? 0f : 0.01f)) continue;
+					var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
+					now[key] = trigger;
+				}
+			}
+			var before = _contacts;
+			_contacts = now;
+			foreach (var pair in now.Keys.ToList())
+			{
+				string stage = before.ContainsKey(pair) ? "Stay" : "Enter";
+				Raise(pair.Item1, pair.Item2, now[pair], stage);
+			}
+			foreach (var pair in before.Keys)
+			{
+				if (now.ContainsKey(pair)) continue;
+				if (!pair.Item1.Live || !pair.Item2.Live) continue;
+				Raise(pair.Item1, pair.Item2, before[pair], "Exit");
+			}
+		}
+
+		static void Raise(Collider a, Collider b, bool trigger, string stage)
+		{
+			if (trigger)
+			{
+				Scene.Message(a.go, "OnTrigger" + stage, b);
+				Scene.Message(b.go, "OnTrigger" + stage, a);
+				return;
+			}
+			Vector3 va = a.attachedRigidbody != null ? a.attachedRigidbody.velocity : Vector3.zero;
+			Vector3 vb = b.attachedRigidbody != null ? b.attachedRigidbody.velocity : Vector3.zero;
+			Vector3 point = b.ClosestPointOnBounds(a.bounds.center);
+			Scene.Message(a.go, "OnCollision" + stage, Make(b, va - vb, point, a));
+			Scene.Message(b.go, "OnCollision" + stage, Make(a, vb - va, point, b));
+		}
+
+		static Collision Make(Collider other, Vector3 rel, Vector3 point, Collider self)
+		{
+			Vector3 n = (self.bounds.center - other.bounds.center).normalized;
+			return new Collision { collider = other, relativeVelocity = rel, contacts = new[] { new ContactPoint { point = point, normal = n, thisCollider = self, otherCollider = other } } };
+		}
+
+		internal static bool RayBox(Collider c, Ray ray, float maxDistance, float radius, out RaycastHit hit)
+		{
+			hit = new RaycastHit();
+			Bounds b = c.bounds;
+			b.extents += Vector3.one * radius;
+			if (b.Contains(ray.origin) && !OnEntryFace(b, ray)) return false;
+			float dist;
+			if (!b.IntersectRay(ray, out dist) || dist > maxDistance) return false;
+			Vector3 p = ray.GetPoint(dist);
+			Vector3 n = Vector3.zero;
+			float best = float.MaxValue;
+			for (int i = 0; i < 3; i++)
+			{
+				float dl = Mathf.Abs(p[i] - b.min[i]), dh = Mathf.Abs(p[i] - b.max[i]);
+				if (dl < best) { best = dl; n = Vector3.zero; n[i] = -1f; }
+				if (dh < best) { best = dh; n = Vector3.zero; n[i] = 1f; }
+			}
+			hit = new RaycastHit { point = p - ray.direction * 0f - n * radius, normal = n, distance = dist, collider = c };
+			return true;
+		}
+
+		// A ray that starts on a face and points into the box does hit it; one inside does not.
+		static bool OnEntryFace(Bounds b, Ray ray)
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				if (Mathf.Abs(ray.origin[i] - b.min[i]) < 1e-5f && ray.direction[i] > 0f) return true;
+				if (Mathf.Abs(ray.origin[i] - b.max[i]) < 1e-5f && ray.direction[i] < 0f) return true;
+			}
+			return false;
+		}
+
+		static bool Cast(Ray ray, float radius, out RaycastHit hit, float distance, int mask)
+		{
+			hit = new RaycastHit();
+			bool found = false;
+			foreach (var c in All())
+			{
+				if (c.isTrigger || (mask & (1 << c.go.layer)) == 0) continue;
+				RaycastHit h;
+				if (RayBox(c, ray, distance, radius, out h) && (!found || h.distance < hit.distance)) { hit = h; found = true; }
+			}
+			return found;
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Cast(new Ray(origin, direction), 0f, out h, Mathf.Infinity, DefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Cast(new Ray(origin, direction), 0f, out h, distance, DefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Cast(new Ray(origin, direction), 0f, out h, distance, layerMask); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Cast(new Ray(origin, direction), 0f, out hit, Mathf.Infinity, DefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Cast(new Ray(origin, direction), 0f, out hit, distance, DefaultRaycastLayers); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { return Cast(new Ray(origin, direction), 0f, out hit, distance, layerMask); }
+		public static bool Raycast(Ray ray) { RaycastHit h; return Cast(ray, 0f, out h, Mathf.Infinity, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Cast(ray, 0f, out h, distance, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, out RaycastHit hit) { return Cast(ray, 0f, out hit, Mathf.Infinity, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Cast(ray, 0f, out hit, distance, DefaultRaycastLayers); }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { return Cast(ray, 0f, out hit, distance, layerMask); }
+		public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float distance, int layerMask) { return Cast(ray, radius, out hit, distance, layerMask); }
+		public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float distance) { return Cast(ray, radius, out hit, distance, DefaultRaycastLayers); }
+		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { return Cast(new Ray(origin, direction), radius, out hit, distance, layerMask); }
+		public static bool Linecast(Vector3 start, Vector3 end) { return Raycast(start, end - start, (end - start).magnitude); }
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit) { return Raycast(start, end - start, out hit, (end - start).magnitude); }
+		public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			var hits = new List<RaycastHit>();
+			foreach (var c in All())
+			{
+				RaycastHit h;
+				if (!c.isTrigger && (layerMask & (1 << c.go.layer)) != 0 && RayBox(c, ray, distance, 0f, out h)) hits.Add(h);
+			}
+			return hits.OrderBy(h => h.distance).ToArray();
+		}
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+		{
+			return RaycastAll(new Ray(origin, direction), distance, layerMask);
+		}
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+		{
+			return All().Where(c => (layerMask & (1 << c.go.layer)) != 0 && (c.ClosestPointOnBounds(position) - position).sqrMagnitude <= radius * radius).ToArray();
+		}
+		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
+		{
+			return OverlapSphere(position, radius, layerMask).Any(c => !c.isTrigger);
+		}
+	}
+}
