@@ -15,7 +15,7 @@ public class DeviceInfo : MonoBehaviour {
 	}
 	
 	private void displaySystemInfo() {
-		string info = string.Empty;
-
+		string info = "Device: " + SystemInfo.deviceModel + "\nOS: " + SystemInfo.operatingSystem + "\nCPU: " + SystemInfo.processorType + " x" + SystemInfo.processorCount + "\nMemory: " + SystemInfo.systemMemorySize + " MB\nGPU: " + SystemInfo.graphicsDeviceName + " (" + SystemInfo.graphicsMemorySize + " MB)";
+		infoLabel.text = info;
 	}
 }

@@ -138,6 +138,7 @@ public class TKOverworldCamera : MonoBehaviour {
 			if(VectorsEqual(startWaypoints[nextWaypoint], transform.position, 0.05f)) {
 				nextWaypoint++;
 				if(nextWaypoint >= startWaypoints.Length) {
+					movePosition = transform.position;
 					isCinematic = false;
 					return;
 				}

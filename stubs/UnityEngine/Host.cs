@@ -40,6 +40,24 @@ namespace UnityEngine
 		/// <summary>Runs code that creates objects the way a scene is loaded: Awake comes after all of it.</summary>
 		public static void Build(Action build) { Scene.Build(build); }
 
+		/// <summary>
+		/// Renders a camera the way the engine ends a frame: each enabled script on its object that has
+		/// OnRenderImage(source, destination) gets it in turn, one's destination the next one's source.
+		/// </summary>
+		public static void Render(Camera camera)
+		{
+			var source = new RenderTexture(Screen.width, Screen.height, 24);
+			foreach (var mb in camera.GetComponents<MonoBehaviour>().Where(m => m.enabled))
+			{
+				var m = mb.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				if (m == null) continue;
+				var destination = new RenderTexture(Screen.width, Screen.height, 24);
+				try { m.Invoke(mb, new object[] { source, destination }); }
+				catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+				source = destination;
+			}
+		}
+
 		public static void Frame() { Scene.Frame(); }
 		public static void Frames(int count) { for (int i = 0; i < count; i++) Scene.Frame(); }
 		public static void RunFor(float seconds)

@@ -1,0 +1,105 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J5: the overworld map's nodes, paths and stars, and its camera.</summary>
+public class OverworldTests : World
+{
+	[Fact]
+	public void MapShowsUnlockedNodesWithPathsAndEarnedStars()
+	{
+		// Level i: completed, stars, type; 31 levels so the save is kept. No node is built for L6.
+		var levels = new[] { (true, 3, "Level"), (false, 0, "Level"), (false, 0, "Level"), (true, 1, "Level"),
+			(false, 0, "Cine"), (false, 0, "Level"), (true, 2, "Level") }.Concat(Enumerable.Repeat((false, 0, "Level"), 24))
+			.Select((l, i) => $"{{\"Name\":\"L{i}\",\"Type\":\"{l.Item3}\",\"Completed\":{(l.Item1 ? "true" : "false")},\"Score\":0,\"Stars\":{l.Item2},\"KU\":0}}");
+		GlobalGameState.Instance.loadJSONSettings("{\"Game\":{\"CurrentLevel\":0,\"Levels\":[" + string.Join(",", levels)
+			+ "]},\"Options\":{\"SFX\":true,\"MinimalHud\":true,\"Vibration\":true},\"isDefaults\":false,\"act2\":false}");
+		int[] built = { 0, 1, 2, 3, 4, 5, 7 };
+		Host.Build(() =>
+		{
+			Transform panel = Obj("Panel", Vector3.zero, Obj("UI Root (3D)", Vector3.zero).transform).transform;
+			foreach (int i in built)
+			{
+				GameObject node = Obj("L" + i, Vector3.zero, panel.transform);
+				foreach (string c in new[] { "main circle", "Star1", "Star2", "Star3", "Star4" }) Obj(c, Vector3.zero, node.transform);
+				node.transform.Find("main circle").gameObject.SetActive(false);
+				node.SetActive(false);
+				Obj("L" + i + " Path", Vector3.zero, panel).SetActive(false);
+			}
+			new GameObject("Overworld").AddComponent<TKOverworld>();
+		});
+		Transform p = GameObject.Find("UI Root (3D)/Panel").transform;
+		string Bit(string path) { return p.Find(path).gameObject.activeSelf ? "1" : "0"; }
+		var seen = built.Select(i => Bit("L" + i) + Bit("L" + i + " Path") + Bit("L" + i + "/main circle") + " "
+			+ string.Concat(Enumerable.Range(1, 4).Select(s => Bit("L" + i + "/Star" + s))));
+		Assert.Equal(new[] { "101 1110", "111 0000", "000 1111", "111 1000", "111 1111", "000 1111", "111 0000" }, seen);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	static TKOverworldCamera Cam(Vector3 position, params Vector3[] flyIn)
+	{
+		TKOverworldCamera cam = null;
+		Host.Build(() =>
+		{
+			GameObject go = Obj("Camera", position);
+			// The overworld camera looks down -z at the map.
+			go.transform.rotation = Quaternion.Euler(0, 180, 0);
+			go.AddComponent<Camera>();
+			cam = go.AddComponent<TKOverworldCamera>();
+			cam.startWaypoints = flyIn;
+			cam.enableStartCinematic = flyIn.Length > 0;
+			cam.cinematicSpeed = 10f;
+		});
+		return cam;
+	}
+
+	[Fact]
+	public void FlyInEndsAndStaysAtTheLastWaypoint()
+	{
+		Vector3 first = new Vector3(-20, 15, -40), last = new Vector3(0, 3, -15);
+		TKOverworldCamera cam = Cam(Vector3.zero, first, new Vector3(-10, 8, -30), last);
+		Assert.Equal(first, cam.transform.position);
+		Host.RunFor(5f);
+		Assert.InRange((cam.transform.position - last).magnitude, 0f, 0.8f);
+	}
+
+	[Theory]
+	[InlineData(50f, -20f)]
+	[InlineData(-100f, -10f)]
+	[InlineData(200f, -25f)]
+	public void PinchZoomsWithinLimits(float delta, float z)
+	{
+		TKOverworldCamera cam = Cam(new Vector3(0, 3, -15));
+		cam.OnPinchMove(Vector2.zero, Vector2.one, delta);
+		Host.RunFor(2f);
+		Assert.Equal(z, cam.transform.position.z, 2);
+	}
+
+	// A two-finger drag pans 0.02 units a pixel (screen y flipped); an axis holds when the view would
+	// stop covering the clamp rectangle.
+	[Theory]
+	[InlineData(0f, 3f, 100f, 50f, 2f, 2f)]
+	[InlineData(4f, 3f, 100f, 0f, 4f, 3f)]
+	[InlineData(4f, 3f, -100f, 0f, 2f, 3f)]
+	public void TwoFingerDragPansUntilAnEdge(float x, float y, float dx, float dy, float endX, float endY)
+	{
+		TKOverworldCamera cam = Cam(new Vector3(x, y, -15));
+		cam.OnTwoFingerDragBegin();
+		cam.OnTwoFingerDragMove(new Vector2(dx, dy));
+		cam.OnTwoFingerDragEnd(Vector2.zero);
+		Host.RunFor(2f);
+		Assert.Equal(new Vector3(endX, endY, -15), cam.transform.position);
+	}
+
+	[Theory]
+	[InlineData(1f, 0f, 4.8f, 3f, 5f, 3f)]
+	[InlineData(0f, -1f, 0f, 1.2f, 0f, 1f)]
+	[InlineData(-1f, 0f, 0f, 3f, -0.5f, 3f)]
+	public void ScrollMovesHalfAUnitClampedToTheBounds(float dx, float dy, float x, float y, float endX, float endY)
+	{
+		TKOverworldCamera cam = Cam(new Vector3(x, y, -15));
+		cam.ScrollCamera(new Vector2(dx, dy));
+		Host.RunFor(2f);
+		Assert.Equal(new Vector3(endX, endY, -15), cam.transform.position);
+	}
+}
