@@ -41,9 +41,8 @@ public static class Unibiller
 
 	public static void initiatePurchase(PurchasableItem item)
 	{
-		if (item != null && _owned.ContainsKey(item.Id))
+		if (GetPurchaseCount(item) > 0)
 		{
-			_owned[item.Id]++;
 			if (onPurchaseComplete != null) onPurchaseComplete(item);
 			return;
 		}
@@ -60,8 +59,9 @@ public static class Unibiller
 	public static int GetPurchaseCount(PurchasableItem item) { return item == null ? 0 : GetPurchaseCount(item.Id); }
 	public static int GetPurchaseCount(string id) { int n; return _owned.TryGetValue(id, out n) ? n : 0; }
 
-	/// <summary>Test-only: the store will sell this item. No game code, start or setting calls it.</summary>
-	public static void OwnForTest(string id) { if (!_owned.ContainsKey(id)) _owned[id] = 0; }
+	/// <summary>Test-only: the account owns this item (purchase count 1), so a purchase succeeds and a
+	/// restore finds it. No game code, start or setting calls it.</summary>
+	public static void OwnForTest(string id) { _owned[id] = 1; }
 
 	/// <summary>Test-only: forgets owned items and listeners.</summary>
 	public static void ResetForTest()
