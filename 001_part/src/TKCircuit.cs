@@ -6,6 +6,8 @@ public class TKCircuit : TKReceiver {
 	public bool				isActivated;
 	
 	private bool _wasActive;
+	// A circuit that starts on is a power source: a piece pulled away from it must not switch it off.
+	private bool _isSource;
 	
 	// Use this for initialization
 	void Start ()
@@ -19,12 +21,18 @@ public class TKCircuit : TKReceiver {
 		}
 		
 		_wasActive = isActivated;	
+		_isSource = isActivated;
 	}
 	
 	// Update is called once per frame
 	void Update () {
 	
 	}
+	
+	// Trigger contacts with other pieces reach the circuit handlers.
+	void OnTriggerEnter(Collider other) { OnCircuitEnter(other); }
+	void OnTriggerStay(Collider other) { OnCircuitStay(other); }
+	void OnTriggerExit(Collider other) { OnCircuitExit(other); }
 	
 	public void OnCircuitEnter(Collider other)
 	{
@@ -87,7 +95,7 @@ public class TKCircuit : TKReceiver {
 	}
 	
 	public void DeactivateCircuit(){
-		if(!isActivated)
+		if(!isActivated || _isSource)
 			return;
 		
 		for(int i = 0; i < lineRenderers.Length; i++)

@@ -6,7 +6,9 @@ public class TKCircuitManager : TKReceiver {
 	
 	// Use this for initialization
 	void Start () {
-	
+		// Every circuit that switches on checks the whole set; the last one fires the manager.
+		foreach (TKCircuit c in Circuits)
+			c.OnActivate += ev => { if (System.Array.TrueForAll(Circuits, x => x.isActivated)) AllNodesConnected(); };
 	}
 	
 	// Update is called once per frame
