@@ -24,7 +24,7 @@ public class TKGas : TKElemental {
 	
 	void OnTriggerStay(Collider other) {
 		// Ignores its parent and sibling objects, so the gas does not react to its own setup.
-		if (other.transform == this.transform.parent || other.transform.parent == this.transform.parent) {
+		if (other.transform == this.transform.parent || (this.transform.parent != null && other.transform.parent == this.transform.parent)) {
 			return;
 		}
 

@@ -163,9 +163,9 @@ public class TKPipe : MonoBehaviour
                 PipeEnd.ParticleInstance.gameObject.GetComponent<ParticleSystem>().Play();
             }
 
-            if (_particleInstance != null)
+            if (PipeEnd.ParticleInstance != null)
             {
-                _particleInstance.gameObject.GetComponent<TKElemental>().Controller = this.transform;
+                PipeEnd.ParticleInstance.gameObject.GetComponent<TKElemental>().Controller = this.transform;
             }
         }
         else
