@@ -116,6 +116,7 @@ public class TKSequenceController : MonoBehaviour
 		else if(currentScene == 7 && Application.loadedLevelName == "Cinematic 2")
 		{
 			// Goes through the loading scene with Comic 1 set as the target.
+			StartCoroutine(GlobalGameState.Instance.SaveSettings());
 			GlobalGameState.Instance.CurrentScene = "Comic 1";
 			Application.LoadLevel("TKLoading");
 		}
