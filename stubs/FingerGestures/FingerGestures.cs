@@ -76,9 +76,11 @@ public static class FingerGestures
 				Finger f;
 				if (!_fingers.TryGetValue(t.fingerId, out f)) continue;
 				_fingers.Remove(t.fingerId);
-				if (f.dragging) { if (_dragEnd != null) _dragEnd(t.position); }
-				else if (touches.Length == 1 && Time.time - f.downAt <= TapMaxDuration + 1e-4f && _tap != null) _tap(t.position);
+				if (f.dragging && _dragEnd != null) _dragEnd(t.position);
+				bool tap = !f.dragging && touches.Length == 1 && Time.time - f.downAt <= TapMaxDuration + 1e-4f;
 				if (_up != null) _up(t.fingerId, t.position, Time.time - f.downAt);
+				// a tap is recognised from the release, so it follows the finger-up event
+				if (tap && _tap != null) _tap(t.position);
 			}
 			foreach (var t in live) if (_fingers.ContainsKey(t.fingerId)) _fingers[t.fingerId].last = t.position;
 		}
