@@ -59,6 +59,7 @@ public class TKAreaCleared : MonoBehaviour
 		GetComponent<SpringPosition>().enabled = true;
 
 		_numStars = numStars;
+		StartCoroutine(displayStars());
 	}
 
 	string formatTime(float time)
