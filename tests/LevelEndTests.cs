@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>J19: level end (EndTrigger, TKVictoryTrigger), scoring and saving, death.</summary>
 public class LevelEndTests : World
 {
-	/// <summary>Settings with 31 levels (30 or fewer would load defaults.json); Level n has n stars, 100 KU, 1000 score.</summary>
+	/// <summary>Settings of 31 levels (30 or fewer load defaults.json): the first `stars` have one star; each has `ku` KU, and 1000 score if stars > 0.</summary>
 	internal static void LoadSettings(int stars = 0, int ku = 0)
 	{
 		string levels = string.Join(",", Enumerable.Range(1, 31).Select(i => "{\"Name\":\"Level " + i + "\",\"Type\":\"Level\",\"Completed\":false,\"Score\":"
@@ -16,9 +16,9 @@ public class LevelEndTests : World
 			+ "\"Options\":{\"SFX\":true,\"MinimalHud\":false,\"Vibration\":true},\"isDefaults\":false,\"act2\":false}");
 	}
 
-	/// <summary>Kyle on a floor, GameState with its energy meter, the cleared screen and the game over popup.</summary>
 	internal static GameObject[] stars;
 
+	/// <summary>Scene "Level 1": Kyle on a floor, GameState with its energy meter, the cleared screen and the game over popup.</summary>
 	internal static void Level(System.Action extra = null)
 	{
 		Host.RegisterScene("Level 1", () =>
