@@ -50,7 +50,8 @@ public static class FingerGestures
 		get { return Input.touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled).ToList(); }
 	}
 
-	class Finger { public Vector2 start, last; public float downAt; public bool dragging; }
+	// paired: the finger took part in a two-finger gesture, so it no longer drags or taps alone.
+	class Finger { public Vector2 start, last; public float downAt; public bool dragging, paired; }
 
 	class Runner : MonoBehaviour
 	{
@@ -77,7 +78,7 @@ public static class FingerGestures
 				if (!_fingers.TryGetValue(t.fingerId, out f)) continue;
 				_fingers.Remove(t.fingerId);
 				if (f.dragging) { if (_dragEnd != null) _dragEnd(t.position); }
-				else if (touches.Length == 1 && Time.time - f.downAt <= TapMaxDuration + 1e-4f && _tap != null) _tap(t.position);
+				else if (!f.paired && touches.Length == 1 && Time.time - f.downAt <= TapMaxDuration + 1e-4f && _tap != null) _tap(t.position);
 				if (_up != null) _up(t.fingerId, t.position, Time.time - f.downAt);
 			}
 			foreach (var t in live) if (_fingers.ContainsKey(t.fingerId)) _fingers[t.fingerId].last = t.position;
@@ -86,6 +87,7 @@ public static class FingerGestures
 		void OneFinger(Touch t)
 		{
 			Finger f = _fingers[t.fingerId];
+			if (f.paired) return;
 			if (!f.dragging)
 			{
 				if ((t.position - f.start).magnitude <= MoveTolerance) return;
@@ -105,6 +107,7 @@ public static class FingerGestures
 			Vector2 mid = (a.position + b.position) * 0.5f;
 			float dist = (a.position - b.position).magnitude;
 			Finger fa = _fingers[a.fingerId], fb = _fingers[b.fingerId];
+			fa.paired = fb.paired = true;
 			if (!_twoDrag && !_pinch) { _twoStart = _twoLast = (fa.start + fb.start) * 0.5f; _pinchStart = _pinchLast = (fa.start - fb.start).magnitude; }
 			Vector2 da = a.position - fa.last, db = b.position - fb.last;
 			if (!_pinch && Mathf.Abs(dist - _pinchStart) > MoveTolerance && Vector2.Dot(da, db) <= 0f)

@@ -101,10 +101,14 @@ namespace UnityEngine
 			Vector3 start = transform.position;
 			CollisionFlags flags = CollisionFlags.None;
 			var hits = new List<ControllerColliderHit>();
-			foreach (int axis in new[] { 1, 0, 2 })
+			// As the engine does: up, then sideways, then down; a move that does not rise also steps
+			// down onto the ground it rests on, so walking level keeps the controller grounded.
+			foreach (int axis in motion.y > 0f ? new[] { 1, 0, 2 } : new[] { 0, 2, 1 })
 			{
 				float d = motion[axis];
-				if (d == 0f) continue;
+				bool probe = axis == 1 && d == 0f;
+				if (d == 0f && !probe) continue;
+				float sign = probe ? -1f : Mathf.Sign(d);
 				Bounds box = Box();
 				Collider blocker = null;
 				foreach (var c in Physics.Solids(this))
@@ -112,19 +116,19 @@ namespace UnityEngine
 					Bounds o = c.bounds;
 					if (Physics.Overlap(box, o, -1e-4f)) continue; // already inside: never stuck
 					Bounds moved = box;
-					moved.center += Axis(axis) * d;
+					moved.center += Axis(axis) * (probe ? -1e-3f : d);
 					if (!Physics.Overlap(moved, o, -1e-4f)) continue;
-					float allowed = d > 0 ? o.min[axis] - box.max[axis] : o.max[axis] - box.min[axis];
-					if (Mathf.Abs(allowed) <= Mathf.Abs(d)) { d = allowed; blocker = c; }
+					float allowed = sign > 0 ? o.min[axis] - box.max[axis] : o.max[axis] - box.min[axis];
+					if (probe || Mathf.Abs(allowed) <= Mathf.Abs(d)) { d = probe ? 0f : allowed; blocker = c; }
 				}
 				Vector3 p = transform.position;
 				p[axis] += d;
 				transform.position = p;
 				if (blocker != null)
 				{
-					if (axis == 1) flags |= motion.y < 0 ? CollisionFlags.Below : CollisionFlags.Above;
+					if (axis == 1) flags |= sign < 0 ? CollisionFlags.Below : CollisionFlags.Above;
 					else flags |= CollisionFlags.Sides;
-					Vector3 normal = -Axis(axis) * Mathf.Sign(motion[axis]);
+					Vector3 normal = -Axis(axis) * sign;
 					hits.Add(new ControllerColliderHit
 					{
 						controller = this, collider = blocker, normal = normal, moveDirection = motion.normalized, moveLength = motion.magnitude,
@@ -414,15 +418,20 @@ namespace UnityEngine
 			return true;
 		}
 
-		// A ray that starts on a face and points into the box does hit it; one inside does not.
+		// A ray that starts on the surface hits the box only when it points into it through every
+		// face it starts on (so not from an edge or corner outward, nor grazing along a face); one
+		// inside does not.
 		static bool OnEntryFace(Bounds b, Ray ray)
 		{
+			bool enters = false;
 			for (int i = 0; i < 3; i++)
 			{
-				if (Mathf.Abs(ray.origin[i] - b.min[i]) < 1e-5f && ray.direction[i] > 0f) return true;
-				if (Mathf.Abs(ray.origin[i] - b.max[i]) < 1e-5f && ray.direction[i] < 0f) return true;
+				bool low = Mathf.Abs(ray.origin[i] - b.min[i]) < 1e-5f, high = Mathf.Abs(ray.origin[i] - b.max[i]) < 1e-5f;
+				if (!low && !high) continue;
+				if ((low ? ray.direction[i] : -ray.direction[i]) < 1e-3f) return false;
+				enters = true;
 			}
-			return false;
+			return enters;
 		}
 
 		static bool Cast(Ray ray, float radius, out RaycastHit hit, float distance, int mask)
