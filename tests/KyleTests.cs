@@ -146,12 +146,12 @@ public class KyleTests : World
 		Host.Frames(2);
 		for (int i = 0; i < 50; i++)
 		{
-			platform.transform.position += new Vector3(0.02f, 0, 0);
+			platform.transform.position += new Vector3(0.02f, 0.02f, 0);
 			Host.Frame();
 		}
-		Host.Frames(2);
-		Assert.Equal(new Vector3(1, 0, 0), Kyle.position);
-		Assert.Equal(new Vector3(2.2f, 0.5f, 0), crate.transform.position);
+		Host.Frames(20);
+		Assert.True((Kyle.position - new Vector3(1, 1, 0)).magnitude < 1e-3f, Kyle.position.ToString("F4"));
+		Assert.True((crate.transform.position - new Vector3(2.2f, 1.5f, 0)).magnitude < 1e-3f, crate.transform.position.ToString("F4"));
 	}
 
 	[Fact]

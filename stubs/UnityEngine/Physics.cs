@@ -98,6 +98,7 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
+			Physics.LiftOut(transform, Box(), Physics.Solids(this));
 			Vector3 start = transform.position;
 			CollisionFlags flags = CollisionFlags.None;
 			var hits = new List<ControllerColliderHit>();
@@ -232,6 +233,7 @@ namespace UnityEngine
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
 			Collider[] own = go.GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger).ToArray();
 			if (own.Length == 0) { transform.position += velocity * dt; return; }
+			foreach (var mine in own) Physics.LiftOut(transform, mine.bounds, Physics.Solids(mine).Where(c => !c.transform.IsChildOf(transform)));
 			for (int axis = 0; axis < 3; axis++)
 			{
 				float d = velocity[axis] * dt;
@@ -313,6 +315,21 @@ namespace UnityEngine
 				if (a.min[i] > b.max[i] + eps || a.max[i] < b.min[i] - eps) return false;
 			}
 			return true;
+		}
+
+		// A box that a rising platform has moved into from below is lifted onto its top, as the
+		// engine pushes bodies out of overlaps; deeper overlaps (more than half the box) are left.
+		internal static void LiftOut(Transform body, Bounds box, IEnumerable<Collider> solids)
+		{
+			float lift = 0f;
+			foreach (var c in solids)
+			{
+				Bounds o = c.bounds;
+				if (!Overlap(box, o, -1e-4f)) continue;
+				float depth = o.max.y - box.min.y;
+				if (depth > 0f && depth <= box.extents.y) lift = Mathf.Max(lift, depth);
+			}
+			if (lift > 0f) body.position += Vector3.up * lift;
 		}
 
 		internal static IEnumerable<Collider> All()
