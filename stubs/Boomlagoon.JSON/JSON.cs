@@ -27,15 +27,6 @@ namespace Boomlagoon.JSON
 		public JSONValue(JSONArray array) { Type = JSONValueType.Array; Array = array; }
 		public JSONValue(bool boolean) { Type = JSONValueType.Boolean; Boolean = boolean; }
 
-		public static implicit operator JSONValue(string s) { return new JSONValue(s); }
-		public static implicit operator JSONValue(double d) { return new JSONValue(d); }
-		public static implicit operator JSONValue(bool b) { return new JSONValue(b); }
-		public static implicit operator JSONValue(JSONObject o) { return new JSONValue(o); }
-		public static implicit operator JSONValue(JSONArray a) { return new JSONValue(a); }
-
-		public JSONValue this[string key] { get { return Obj[key]; } set { Obj[key] = value; } }
-		public JSONValue this[int index] { get { return Array[index]; } set { Array[index] = value; } }
-
 		internal static JSONValue From(JsonElement e)
 		{
 			switch (e.ValueKind)
@@ -91,19 +82,12 @@ namespace Boomlagoon.JSON
 	{
 		readonly List<JSONValue> _values = new List<JSONValue>();
 		public JSONArray() { }
-		public JSONArray(JSONArray array) { _values.AddRange(array._values); }
 		public void Add(JSONValue value) { _values.Add(value); }
 		public void Remove(int index) { if (index >= 0 && index < _values.Count) _values.RemoveAt(index); }
-		public void Clear() { _values.Clear(); }
 		public int Length { get { return _values.Count; } }
 		public JSONValue this[int index] { get { return _values[index]; } set { _values[index] = value; } }
 		public IEnumerator<JSONValue> GetEnumerator() { return _values.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return _values.GetEnumerator(); }
-		public static JSONArray Parse(string text)
-		{
-			var o = JSONObject.Parse("{\"array\":" + text + "}");
-			return o == null ? null : o.GetValue("array").Array;
-		}
 		public override string ToString() { return "[" + string.Join(",", _values.Select(v => v.ToString())) + "]"; }
 	}
 
@@ -138,11 +122,7 @@ namespace Boomlagoon.JSON
 		}
 
 		int IndexOf(string key) { return _values.FindIndex(p => p.Key == key); }
-		public bool ContainsKey(string key) { return IndexOf(key) >= 0; }
 		public void Add(string key, JSONValue value) { this[key] = value; }
-		public void Add(KeyValuePair<string, JSONValue> pair) { this[pair.Key] = pair.Value; }
-		public void Remove(string key) { int i = IndexOf(key); if (i >= 0) _values.RemoveAt(i); }
-		public void Clear() { _values.Clear(); }
 		/// <summary>The value under key, or null when there is none.</summary>
 		public JSONValue this[string key]
 		{
@@ -154,11 +134,6 @@ namespace Boomlagoon.JSON
 				if (i >= 0) _values[i] = pair; else _values.Add(pair);
 			}
 		}
-		public JSONValue GetValue(string key) { return this[key]; }
-		public string GetString(string key) { var v = this[key]; return v == null ? string.Empty : v.Str; }
-		public double GetNumber(string key) { var v = this[key]; return v == null ? double.NaN : v.Number; }
-		public JSONObject GetObject(string key) { var v = this[key]; return v == null ? null : v.Obj; }
-		public bool GetBoolean(string key) { var v = this[key]; return v != null && v.Boolean; }
 		public JSONArray GetArray(string key) { var v = this[key]; return v == null ? null : v.Array; }
 		public IEnumerator<KeyValuePair<string, JSONValue>> GetEnumerator() { return _values.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return _values.GetEnumerator(); }

@@ -11,6 +11,5 @@ public class FlurryAgent
 	public readonly List<string> Events = new List<string>();
 
 	public void onStartSession(string apiKey) { SessionKey = apiKey; }
-	public void onEndSession() { SessionKey = null; }
 	public void logEvent(string eventId) { Events.Add(eventId); }
 }

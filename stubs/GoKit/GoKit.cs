@@ -16,7 +16,6 @@ public class GoSpline
 	readonly bool _straight;
 	public GoSpline(Vector3[] nodes) : this(nodes, false) { }
 	public GoSpline(Vector3[] nodes, bool useStraightLines) { _nodes = nodes.ToArray(); _straight = useStraightLines; }
-	public Vector3[] nodes { get { return _nodes; } }
 
 	/// <summary>Point at t in 0..1 along the path: straight segments or a Catmull-Rom curve through the nodes.</summary>
 	public Vector3 getPointOnPath(float t)
@@ -62,9 +61,6 @@ public abstract class AbstractTween
 	public TweenState state { get; protected set; }
 	public float duration { get; protected set; }
 	public abstract void complete();
-	public void pause() { if (state == TweenState.Running) state = TweenState.Paused; }
-	public void play() { if (state == TweenState.Paused) state = TweenState.Running; }
-	public void destroy() { state = TweenState.Destroyed; }
 	internal abstract void Tick(float dt);
 }
 

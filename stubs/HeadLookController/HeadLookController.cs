@@ -4,5 +4,4 @@ using UnityEngine;
 public class HeadLookController : MonoBehaviour
 {
 	public Vector3 target;
-	public float effect = 1f;
 }

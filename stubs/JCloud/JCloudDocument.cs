@@ -63,11 +63,4 @@ public static class JCloudDocument
 			return true;
 		});
 	}
-
-	public static JCloudDocumentOperation FileExists(string name) { return Run(name, p => File.Exists(p)); }
-
-	public static JCloudDocumentOperation FileDelete(string name)
-	{
-		return Run(name, p => { if (!File.Exists(p)) throw new FileNotFoundException(p); File.Delete(p); return true; });
-	}
 }

@@ -9,19 +9,15 @@ public class UIWidget : MonoBehaviour
 	public Color color = Color.white;
 	public float alpha { get { return color.a; } set { color.a = value; } }
 	public Transform cachedTransform { get { return transform; } }
-	public int depth;
-	public void MarkAsChanged() { }
 }
 
 public class UILabel : UIWidget
 {
 	public string text = "";
-	public int lineWidth;
 }
 
 public class UISprite : UIWidget
 {
-	public string spriteName;
 }
 
 public class UISlider : MonoBehaviour
@@ -64,7 +60,6 @@ public class UICheckbox : MonoBehaviour
 
 public class UIButton : MonoBehaviour
 {
-	public bool isEnabled = true;
 }
 
 public class UIInput : MonoBehaviour
@@ -111,15 +106,6 @@ public class SpringPosition : MonoBehaviour
 			enabled = false;
 			if (onFinished != null) onFinished(this);
 		}
-	}
-
-	public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
-	{
-		SpringPosition sp = go.GetComponent<SpringPosition>() ?? go.AddComponent<SpringPosition>();
-		sp.target = pos;
-		sp.strength = strength;
-		sp.enabled = true;
-		return sp;
 	}
 }
 

@@ -37,8 +37,6 @@ public static class Unibiller
 		return item;
 	}
 
-	public static PurchasableItem[] AllPurchasableItems { get { return new List<PurchasableItem>(_items.Values).ToArray(); } }
-
 	public static void initiatePurchase(PurchasableItem item)
 	{
 		if (GetPurchaseCount(item) > 0)
@@ -48,8 +46,6 @@ public static class Unibiller
 		}
 		if (onPurchaseFailed != null) onPurchaseFailed(item);
 	}
-
-	public static void initiatePurchase(string id) { initiatePurchase(GetPurchasableItemById(id)); }
 
 	public static void restoreTransactions()
 	{

@@ -77,14 +77,10 @@ namespace UnityEngine
 		public static void TouchUp(int fingerId) { Input.SetTouch(fingerId, null, TouchPhase.Ended); }
 		public static void MouseDown(int button, Vector2 position) { Input.mousePosition = position; Input.Mouse(button, true); }
 		public static void MouseUp(int button, Vector2 position) { Input.mousePosition = position; Input.Mouse(button, false); }
-		public static void SetAxis(string axis, float value) { Input.axes[axis] = value; }
-		public static void KeyDown(KeyCode key) { Input.Key(key, true); }
-		public static void KeyUp(KeyCode key) { Input.Key(key, false); }
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		static void Write(string kind, object message)
 		{
 			string line = kind + ": " + message;
@@ -98,14 +94,8 @@ namespace UnityEngine
 		public static void LogError(object message) { Write("Error", message); }
 		public static void LogError(object message, Object context) { Write("Error", message); }
 		public static void LogException(Exception e) { Host.Exceptions.Add(e); Write("Exception", e); }
-		public static void LogException(Exception e, Object context) { LogException(e); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -129,8 +119,6 @@ namespace UnityEngine
 		static readonly bool[] _held = new bool[3], _down = new bool[3], _up = new bool[3];
 		static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>(), _keysDown = new HashSet<KeyCode>(), _keysUp = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static Vector3 acceleration { get; set; }
 
 		internal static void Reset()
 		{
@@ -154,11 +142,6 @@ namespace UnityEngine
 			else { _held[button] = false; _up[button] = true; }
 		}
 
-		internal static void Key(KeyCode key, bool down)
-		{
-			if (down) { _keys.Add(key); _keysDown.Add(key); } else { _keys.Remove(key); _keysUp.Add(key); }
-		}
-
 		// After a frame: began and moved touches rest, ended ones are lifted, one-frame flags clear.
 		internal static void EndFrame()
 		{
@@ -177,18 +160,9 @@ namespace UnityEngine
 		public static int touchCount { get { return _touches.Count; } }
 		public static Touch[] touches { get { return _touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return _touches[index]; }
-		public static bool GetMouseButton(int button) { return _held[button]; }
-		public static bool GetMouseButtonDown(int button) { return _down[button]; }
 		public static bool GetMouseButtonUp(int button) { return _up[button]; }
 		public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
 		public static float GetAxisRaw(string name) { return GetAxis(name); }
-		public static bool GetButton(string name) { return GetAxis(name) != 0f; }
-		public static bool GetButtonDown(string name) { return false; }
-		public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return _keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return _keysUp.Contains(key); }
-		public static bool anyKey { get { return _keys.Count > 0 || _held.Any(h => h) || _touches.Count > 0; } }
-		public static bool anyKeyDown { get { return _keysDown.Count > 0 || _down.Any(h => h); } }
 		public static void ResetInputAxes()
 		{
 			axes.Clear();
@@ -206,8 +180,6 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1024;
 		public static int height { get; set; } = 768;
-		public static float dpi { get; set; } = 132f;
-		public static bool sleepTimeout { get; set; }
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 	}
 }

@@ -12,18 +12,11 @@ namespace UnityEngine
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 	[Flags]
 	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-	public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
-
-	public class PhysicMaterial : Object { public float dynamicFriction, staticFriction, bounciness; }
 
 	public class Collider : Component
 	{
 		bool _enabled = true;
-		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 		public bool isTrigger;
-		public PhysicMaterial material;
-		public PhysicMaterial sharedMaterial;
 		public Rigidbody attachedRigidbody
 		{
 			get { for (Transform t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody>(); if (rb != null) return rb; } return null; }
@@ -48,7 +41,6 @@ namespace UnityEngine
 			Bounds b = bounds;
 			return Vector3.Min(Vector3.Max(p, b.min), b.max);
 		}
-		public bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Physics.RayBox(this, ray, distance, 0f, out hit); }
 		internal bool Live { get { return _enabled && !destroyed && go.activeInHierarchy; } }
 	}
 
@@ -59,31 +51,11 @@ namespace UnityEngine
 		internal override Bounds LocalBox() { return new Bounds(center, size); }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		internal override Bounds LocalBox() { return new Bounds(center, Vector3.one * radius * 2f); }
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		public float height = 2f;
-		internal override Bounds LocalBox() { return new Bounds(center, new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f)); }
-	}
-
-	public class MeshCollider : BoxCollider { public bool convex; }
-
 	public class CharacterController : Collider
 	{
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public float slopeLimit = 45f;
-		public float stepOffset = 0.3f;
-		public bool detectCollisions = true;
 		public Vector3 velocity { get; private set; }
 		public bool isGrounded { get; private set; }
 		public CollisionFlags collisionFlags { get; private set; }
@@ -143,7 +115,6 @@ namespace UnityEngine
 			foreach (var h in hits) Scene.Message(gameObject, "OnControllerColliderHit", h);
 			return flags;
 		}
-		public bool SimpleMove(Vector3 speed) { Move((speed + Physics.gravity) * Time.deltaTime); return isGrounded; }
 		static Vector3 Axis(int i) { return i == 0 ? Vector3.right : (i == 1 ? Vector3.up : Vector3.forward); }
 	}
 
@@ -153,7 +124,6 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public Vector3 moveDirection { get; internal set; }
@@ -182,24 +152,16 @@ namespace UnityEngine
 	{
 		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
 		public bool freezeRotation;
-		public bool detectCollisions = true;
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public RigidbodyConstraints constraints;
-		public RigidbodyInterpolation interpolation;
-		public CollisionDetectionMode collisionDetectionMode;
 		bool _sleeping;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (isKinematic) return;
@@ -212,16 +174,6 @@ namespace UnityEngine
 			}
 			_sleeping = false;
 		}
-		public void AddTorque(Vector3 torque) { }
-		public void AddTorque(Vector3 torque, ForceMode mode) { }
-		public void AddExplosionForce(float force, Vector3 position, float radius)
-		{
-			Vector3 d = transform.position - position;
-			if (d.magnitude <= radius) AddForce(d.normalized * force, ForceMode.Impulse);
-		}
-		public void Sleep() { _sleeping = true; velocity = Vector3.zero; }
-		public void WakeUp() { _sleeping = false; }
-		public bool IsSleeping() { return _sleeping; }
 
 		internal void Step(float dt)
 		{
@@ -264,17 +216,7 @@ namespace UnityEngine
 
 	public class Joint : Component
 	{
-		public Rigidbody connectedBody;
-		public float breakForce = float.PositiveInfinity;
-		public float breakTorque = float.PositiveInfinity;
-		public Vector3 anchor;
-		public Vector3 axis = Vector3.right;
 	}
-	public class FixedJoint : Joint { }
-	public class HingeJoint : Joint { }
-	public class SpringJoint : Joint { public float spring, damper; }
-	public class ConfigurableJoint : Joint { }
-	public class CharacterJoint : Joint { }
 
 	public struct RaycastHit
 	{
@@ -283,7 +225,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct LayerMask
@@ -293,15 +234,11 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 		public static int NameToLayer(string name) { return Array.IndexOf(_names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Length ? _names[layer] : ""; }
-		public static int GetMask(params string[] names) { int m = 0; foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int IgnoreRaycastLayer = 1 << 2;
-		public const int AllLayers = ~0;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static readonly HashSet<(int, int)> _ignored = new HashSet<(int, int)>();
 		static Dictionary<(Collider, Collider), bool> _contacts = new Dictionary<(Collider, Collider), bool>();
@@ -347,13 +284,6 @@ namespace UnityEngine
 		{
 			int x = a.GetInstanceID(), y = b.GetInstanceID();
 			return _ignored.Contains((Math.Min(x, y), Math.Max(x, y)));
-		}
-		public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore)
-		{
-			int x = a.GetInstanceID(), y = b.GetInstanceID();
-			var key = (Math.Min(x, y), Math.Max(x, y));
-			if (ignore) _ignored.Add(key); else _ignored.Remove(key);
 		}
 
 		// One physics step: bodies move and rest, then overlaps raise their messages.
@@ -464,43 +394,8 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Cast(new Ray(origin, direction), 0f, out h, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Cast(new Ray(origin, direction), 0f, out h, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Cast(new Ray(origin, direction), 0f, out h, distance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) { return Cast(new Ray(origin, direction), 0f, out hit, Mathf.Infinity, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance) { return Cast(new Ray(origin, direction), 0f, out hit, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { return Cast(new Ray(origin, direction), 0f, out hit, distance, layerMask); }
-		public static bool Raycast(Ray ray) { RaycastHit h; return Cast(ray, 0f, out h, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Cast(ray, 0f, out h, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hit) { return Cast(ray, 0f, out hit, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Cast(ray, 0f, out hit, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { return Cast(ray, 0f, out hit, distance, layerMask); }
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float distance, int layerMask) { return Cast(ray, radius, out hit, distance, layerMask); }
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float distance) { return Cast(ray, radius, out hit, distance, DefaultRaycastLayers); }
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hit, float distance, int layerMask) { return Cast(new Ray(origin, direction), radius, out hit, distance, layerMask); }
-		public static bool Linecast(Vector3 start, Vector3 end) { return Raycast(start, end - start, (end - start).magnitude); }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit) { return Raycast(start, end - start, out hit, (end - start).magnitude); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			var hits = new List<RaycastHit>();
-			foreach (var c in All())
-			{
-				RaycastHit h;
-				if (!c.isTrigger && (layerMask & (1 << c.go.layer)) != 0 && RayBox(c, ray, distance, 0f, out h)) hits.Add(h);
-			}
-			return hits.OrderBy(h => h.distance).ToArray();
-		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(new Ray(origin, direction), distance, layerMask);
-		}
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-		{
-			return All().Where(c => (layerMask & (1 << c.go.layer)) != 0 && (c.ClosestPointOnBounds(position) - position).sqrMagnitude <= radius * radius).ToArray();
-		}
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			return OverlapSphere(position, radius, layerMask).Any(c => !c.isTrigger);
-		}
 	}
 }

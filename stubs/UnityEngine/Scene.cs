@@ -33,16 +33,6 @@ namespace UnityEngine
 			builders.Clear(); pendingAwake.Clear(); building = 0; pendingLevel = null; loadedLevel = "";
 		}
 
-		internal static Type FindType(string name)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = asm.GetType(name) ?? asm.GetType("UnityEngine." + name);
-				if (t != null) return t;
-			}
-			return null;
-		}
-
 		internal static MethodInfo Method(Type type, string name)
 		{
 			MethodInfo m;
@@ -457,10 +447,7 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float fixedTime { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float realtimeSinceStartup { get { return time; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		internal static float levelLoadTime;
 	}
@@ -471,7 +458,6 @@ namespace UnityEngine
 		public float progress { get; private set; }
 		public bool isDone { get; private set; }
 		public bool allowSceneActivation = true;
-		public int priority;
 		internal void Step()
 		{
 			if (isDone) return;
@@ -486,20 +472,13 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
 	public static class Application
 	{
 		public static string loadedLevelName { get { return Scene.loadedLevel; } }
-		public static bool isLoadingLevel { get { return Scene.pendingLevel != null; } }
 		public static string dataPath { get; set; } = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
 		public static string persistentDataPath { get; set; } = System.IO.Path.Combine(AppContext.BaseDirectory, "Documents");
 		public static string streamingAssetsPath { get; set; } = System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static bool isEditor { get; set; }
-		public static bool isPlaying { get { return true; } }
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-		public static int targetFrameRate { get; set; }
-		public static string openedURL { get; private set; }
 
 		public static void LoadLevel(string name)
 		{
@@ -521,7 +500,5 @@ namespace UnityEngine
 			Scene.loads.Add(op);
 			return op;
 		}
-		public static void OpenURL(string url) { openedURL = url; }
-		public static void Quit() { }
 	}
 }

@@ -8,5 +8,4 @@ public class USSequencer : MonoBehaviour
 	public bool IsPlaying { get { return _startedAt >= 0f && RunningTime < Duration; } }
 	public float RunningTime { get { return _startedAt < 0f ? 0f : Time.time - _startedAt; } }
 	public void Play() { _startedAt = Time.time; }
-	public void Stop() { _startedAt = -1f; }
 }
