@@ -16,7 +16,6 @@ namespace UnityEngine
 	{
 		public float length = 1f;
 		public WrapMode wrapMode;
-		public AnimationClip() { }
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 	}
 
