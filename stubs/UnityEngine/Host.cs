@@ -110,20 +110,17 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323, Mouse1 = 324 }
-
 	public static class Input
 	{
 		static readonly List<Touch> _touches = new List<Touch>();
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static readonly bool[] _held = new bool[3], _down = new bool[3], _up = new bool[3];
-		static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>(), _keysDown = new HashSet<KeyCode>(), _keysUp = new HashSet<KeyCode>();
+		static readonly bool[] _up = new bool[3];
 		public static Vector3 mousePosition { get; set; }
 
 		internal static void Reset()
 		{
-			_touches.Clear(); axes.Clear(); _keys.Clear(); _keysDown.Clear(); _keysUp.Clear();
-			for (int i = 0; i < 3; i++) _held[i] = _down[i] = _up[i] = false;
+			_touches.Clear(); axes.Clear();
+			for (int i = 0; i < 3; i++) _up[i] = false;
 			mousePosition = Vector3.zero;
 		}
 
@@ -138,8 +135,7 @@ namespace UnityEngine
 
 		internal static void Mouse(int button, bool down)
 		{
-			if (down) { _held[button] = true; _down[button] = true; }
-			else { _held[button] = false; _up[button] = true; }
+			if (!down) _up[button] = true;
 		}
 
 		// After a frame: began and moved touches rest, ended ones are lifted, one-frame flags clear.
@@ -153,8 +149,7 @@ namespace UnityEngine
 				t.deltaPosition = Vector2.zero;
 				_touches[i] = t;
 			}
-			for (int i = 0; i < 3; i++) _down[i] = _up[i] = false;
-			_keysDown.Clear(); _keysUp.Clear();
+			for (int i = 0; i < 3; i++) _up[i] = false;
 		}
 
 		public static int touchCount { get { return _touches.Count; } }
@@ -166,8 +161,7 @@ namespace UnityEngine
 		public static void ResetInputAxes()
 		{
 			axes.Clear();
-			for (int i = 0; i < 3; i++) _held[i] = _down[i] = _up[i] = false;
-			_keys.Clear(); _keysDown.Clear(); _keysUp.Clear();
+			for (int i = 0; i < 3; i++) _up[i] = false;
 		}
 	}
 
