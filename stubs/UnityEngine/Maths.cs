@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's maths types (Mathf, Vector2/3, Quaternion, Color, Ray, Bounds,
-// Rect, Random), written for this project from what its scripts call.
+// Random), written for this project from what its scripts call.
 using System;
 
 namespace UnityEngine
