@@ -70,7 +70,8 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
-			Physics.LiftOut(transform, Box(), Physics.Solids(this));
+			List<Collider> solids = Physics.Solids(this).ToList();
+			Physics.LiftOut(transform, Box(), solids);
 			Vector3 start = transform.position;
 			CollisionFlags flags = CollisionFlags.None;
 			var hits = new List<ControllerColliderHit>();
@@ -84,7 +85,7 @@ namespace UnityEngine
 				float sign = probe ? -1f : Mathf.Sign(d);
 				Bounds box = Box();
 				Collider blocker = null;
-				foreach (var c in Physics.Solids(this))
+				foreach (var c in solids)
 				{
 					Bounds o = c.bounds;
 					if (Physics.Overlap(box, o, -1e-4f)) continue; // already inside: never stuck
@@ -185,7 +186,9 @@ namespace UnityEngine
 			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0;
 			Collider[] own = go.GetComponentsInChildren<Collider>().Where(c => c.Live && !c.isTrigger).ToArray();
 			if (own.Length == 0) { transform.position += velocity * dt; return; }
-			foreach (var mine in own) Physics.LiftOut(transform, mine.bounds, Physics.Solids(mine).Where(c => !c.transform.IsChildOf(transform)));
+			// what each of the body's boxes can bump into, found once for the whole step
+			var solids = own.ToDictionary(mine => mine, mine => Physics.Solids(mine).Where(c => !c.transform.IsChildOf(transform)).ToList());
+			foreach (var mine in own) Physics.LiftOut(transform, mine.bounds, solids[mine]);
 			for (int axis = 0; axis < 3; axis++)
 			{
 				float d = velocity[axis] * dt;
@@ -194,9 +197,8 @@ namespace UnityEngine
 				foreach (var mine in own)
 				{
 					Bounds box = mine.bounds;
-					foreach (var c in Physics.Solids(mine))
+					foreach (var c in solids[mine])
 					{
-						if (c.transform.IsChildOf(transform)) continue;
 						Bounds o = c.bounds;
 						if (Physics.Overlap(box, o, -1e-4f)) continue;
 						Bounds moved = box;
