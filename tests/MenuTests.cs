@@ -169,12 +169,15 @@ public class MenuTests : World
 		if (loaded) MenuParts.Settings("Atrium", "'SFX':0.4,'MinimalHud':false,'Vibration':true");
 		var go = new GameObject("Volume");
 		var slider = go.AddComponent<UISlider>();
+		var label = new GameObject("lblSound").AddComponent<UILabel>();
+		label.transform.parent = go.transform;
 		go.AddComponent<TKOptionsButton>().Option = TKOptionsButton.OptionType.Volume;
 		Host.Frame();
 		Assert.Equal(loaded ? 0.4f : 1f, slider.sliderValue, 3);
-		slider.sliderValue = 0.8f;
-		Assert.Equal(loaded ? 0.8f : 1f, AudioListener.volume, 3);
-		if (loaded) Assert.Equal(0.8, GlobalGameState.Instance.Settings["Options"].Obj["SFX"].Number, 3);
+		slider.sliderValue = 0.46f;
+		Assert.Equal("Volume 50%", label.text);
+		Assert.Equal(loaded ? 0.46f : 1f, AudioListener.volume, 3);
+		if (loaded) Assert.Equal(0.46, GlobalGameState.Instance.Settings["Options"].Obj["SFX"].Number, 3);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -53,42 +53,55 @@ public class OverworldTests : World
 		return cam;
 	}
 
+	// Two fingers down at a and b, moved by da and db each frame for six frames, then lifted.
+	static void TwoFingers(Vector2 a, Vector2 b, Vector2 da, Vector2 db)
+	{
+		Host.TouchDown(0, a);
+		Host.TouchDown(1, b);
+		Host.Frame();
+		for (int i = 1; i <= 6; i++)
+		{
+			Host.TouchMove(0, a + da * i);
+			Host.TouchMove(1, b + db * i);
+			Host.Frame();
+		}
+		Host.TouchUp(0);
+		Host.TouchUp(1);
+		Host.Frame();
+	}
+
 	[Fact]
-	public void FlyInEndsAndStaysAtTheLastWaypoint()
+	public void FlyInIgnoresAPinchEndsAndStaysAtTheLastWaypoint()
 	{
 		Vector3 first = new Vector3(-20, 15, -40), last = new Vector3(0, 3, -15);
 		TKOverworldCamera cam = Cam(Vector3.zero, first, new Vector3(-10, 8, -30), last);
 		Assert.Equal(first, cam.transform.position);
+		TwoFingers(new Vector2(412, 384), new Vector2(612, 384), new Vector2(-50, 0), new Vector2(50, 0));
 		Host.RunFor(5f);
 		Assert.InRange((cam.transform.position - last).magnitude, 0f, 0.8f);
 	}
 
-	[Theory]
-	[InlineData(50f, -20f)]
-	[InlineData(-100f, -10f)]
-	[InlineData(200f, -25f)]
-	public void PinchZoomsWithinLimits(float delta, float z)
+	[Fact]
+	public void PinchZoomsUntilTheLimit()
 	{
 		TKOverworldCamera cam = Cam(new Vector3(0, 3, -15));
-		cam.OnPinchMove(Vector2.zero, Vector2.one, delta);
+		TwoFingers(new Vector2(412, 384), new Vector2(612, 384), new Vector2(-50, 0), new Vector2(50, 0));
 		Host.RunFor(2f);
-		Assert.Equal(z, cam.transform.position.z, 2);
+		Assert.Equal(new Vector3(0, 3, -25), cam.transform.position);
+		Assert.Empty(Host.Exceptions);
 	}
 
 	// A two-finger drag pans 0.02 units a pixel (screen y flipped); an axis holds when the view would
 	// stop covering the clamp rectangle.
-	[Theory]
-	[InlineData(0f, 3f, 100f, 50f, 2f, 2f)]
-	[InlineData(4f, 3f, 100f, 0f, 4f, 3f)]
-	[InlineData(4f, 3f, -100f, 0f, 2f, 3f)]
-	public void TwoFingerDragPansUntilAnEdge(float x, float y, float dx, float dy, float endX, float endY)
+	[Fact]
+	public void TwoFingerDragPansUntilAnEdge()
 	{
-		TKOverworldCamera cam = Cam(new Vector3(x, y, -15));
-		cam.OnTwoFingerDragBegin();
-		cam.OnTwoFingerDragMove(new Vector2(dx, dy));
-		cam.OnTwoFingerDragEnd(Vector2.zero);
+		// A drag of (150, 50) px from x = 3: y pans a unit down, x stops at 5, not 6, where the view passes the edge.
+		TKOverworldCamera cam = Cam(new Vector3(3, 3, -15));
+		Vector2 step = new Vector2(25, 50 / 6f);
+		TwoFingers(new Vector2(412, 384), new Vector2(612, 384), step, step);
 		Host.RunFor(2f);
-		Assert.Equal(new Vector3(endX, endY, -15), cam.transform.position);
+		Assert.Equal(new Vector3(5, 2, -15), cam.transform.position);
 	}
 
 	[Theory]

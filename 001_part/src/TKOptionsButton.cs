@@ -44,9 +44,7 @@ public class TKOptionsButton : MonoBehaviour {
 	
 	// Awake is called when the script instance is being loaded.
 	void Awake() {
-		// Awake runs before Start, so _volumeSlider is still unset here and the sound label lookup
-		// does not run.
-		if(_volumeSlider != null) {
+		if(GetComponent<UISlider>() != null) {
 			_lblSound = transform.Find("lblSound").GetComponent<UILabel>();
 		}
 	}

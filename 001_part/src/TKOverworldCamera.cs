@@ -28,9 +28,21 @@ public class TKOverworldCamera : MonoBehaviour {
 	private int nextWaypoint;
 	
 	private void OnEnable() {
+		FingerGestures.OnPinchBegin += OnPinchBegin;
+		FingerGestures.OnPinchMove += OnPinchMove;
+		FingerGestures.OnPinchEnd += OnPinchEnd;
+		FingerGestures.OnTwoFingerDragBegin += OnTwoFingerDragBegin;
+		FingerGestures.OnTwoFingerDragMove += OnTwoFingerDragMove;
+		FingerGestures.OnTwoFingerDragEnd += OnTwoFingerDragEnd;
 	}
 	
 	private void UnsubscribeEvents() {
+		FingerGestures.OnPinchBegin -= OnPinchBegin;
+		FingerGestures.OnPinchMove -= OnPinchMove;
+		FingerGestures.OnPinchEnd -= OnPinchEnd;
+		FingerGestures.OnTwoFingerDragBegin -= OnTwoFingerDragBegin;
+		FingerGestures.OnTwoFingerDragMove -= OnTwoFingerDragMove;
+		FingerGestures.OnTwoFingerDragEnd -= OnTwoFingerDragEnd;
 	}
 	
 	private void OnDisable() {
@@ -74,7 +86,7 @@ public class TKOverworldCamera : MonoBehaviour {
 		}
 	}
 	
-	public void OnTwoFingerDragBegin()
+	public void OnTwoFingerDragBegin(Vector2 fingerPos, Vector2 startPos)
 	{
 		if(!isCinematic) {
 			movePosition = transform.position;
@@ -82,7 +94,7 @@ public class TKOverworldCamera : MonoBehaviour {
 		}
 	}
 	
-	public void OnTwoFingerDragMove(Vector2 delta)
+	public void OnTwoFingerDragMove(Vector2 fingerPos, Vector2 delta)
 	{
 		if(!isCinematic) {
 			Vector3 last = movePosition;
