@@ -11,7 +11,7 @@ public class CinematicTests : World
 	AudioSource _audio;
 
 	/// <summary>A cinematic scene: message box, sequence with its music, TKSequenceController.</summary>
-	void Cinematic(string name, float time = 40f)
+	void Cinematic(string name, float time = 40f, bool auto = true)
 	{
 		Host.RegisterScene(name, () =>
 		{
@@ -26,6 +26,7 @@ public class CinematicTests : World
 			c.Sequence = _sequence;
 			c._audio = _audio;
 			c.CinematicTime = time;
+			c.StartAutomatically = auto;
 		});
 	}
 
@@ -76,15 +77,15 @@ public class CinematicTests : World
 	}
 
 	[Theory]
-	[InlineData(TKLevel.Level.Comic1, 7, "Comic 1")]
-	[InlineData(TKLevel.Level.Cinematic4, 18, "Level 14")]
-	public void CinematicEndsByItselfMarksItsSlotAndGoesOn(TKLevel.Level level, int slot, string next)
+	[InlineData(TKLevel.Level.Comic1, 7, "Comic 1", true)]
+	[InlineData(TKLevel.Level.Cinematic4, 18, "Level 14", false)]
+	public void CinematicEndsByItselfMarksItsSlotAndGoesOn(TKLevel.Level level, int slot, string next, bool auto)
 	{
 		MenuParts.Settings("Atrium");
 		GlobalGameState.Instance.IsFullVersion = true;
 		string scene = TKLevel.GetLevelName(level);
 		MenuParts.Scenes(next);
-		Cinematic(scene, 3f);
+		Cinematic(scene, 3f, auto);
 		TKLevel.LoadLevel(level);
 		Host.RunUntil(() => Application.loadedLevelName == scene, 5f);
 		Host.RunFor(2.9f);

@@ -42,8 +42,6 @@ public class OverworldTests : World
 		Host.Build(() =>
 		{
 			GameObject go = Obj("Camera", position);
-			// The overworld camera looks down -z at the map.
-			go.transform.rotation = Quaternion.Euler(0, 180, 0);
 			go.AddComponent<Camera>();
 			cam = go.AddComponent<TKOverworldCamera>();
 			cam.startWaypoints = flyIn;
@@ -91,17 +89,19 @@ public class OverworldTests : World
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// A two-finger drag pans 0.02 units a pixel (screen y flipped); an axis holds when the view would
-	// stop covering the clamp rectangle.
-	[Fact]
-	public void TwoFingerDragPansUntilAnEdge()
+	// A two-finger drag pans 0.02 units a pixel (screen y flipped); an axis holds once the view's
+	// edges (as the camera reads them) have passed the clamp rectangle's and the drag heads further out.
+	[Theory]
+	[InlineData(3f, 6f)]
+	[InlineData(17f, 17f)]
+	public void TwoFingerDragPansUntilAnEdge(float x, float endX)
 	{
-		// A drag of (150, 50) px from x = 3: y pans a unit down, x stops at 5, not 6, where the view passes the edge.
-		TKOverworldCamera cam = Cam(new Vector3(3, 3, -15));
+		// A drag of (150, 50) px: y pans a unit down; x pans 3 units, unless the view has passed the right edge.
+		TKOverworldCamera cam = Cam(new Vector3(x, 3, -15));
 		Vector2 step = new Vector2(25, 50 / 6f);
 		TwoFingers(new Vector2(412, 384), new Vector2(612, 384), step, step);
 		Host.RunFor(2f);
-		Assert.Equal(new Vector3(5, 2, -15), cam.transform.position);
+		Assert.Equal(new Vector3(endX, 2, -15), cam.transform.position);
 	}
 
 	[Theory]

@@ -76,6 +76,17 @@ public class StoreTests : World
 		Assert.Equal("PayWall", Game.CurrentScene);
 	}
 
+	[Fact]
+	public void ItemsLeftBehindOnThePayWallNoLongerAnswer()
+	{
+		PayWall(true);
+		TKLevel.LoadLevel(TKLevel.Level.Overworld);
+		Scenes.Reach("Overworld");
+		Unibiller.OwnForTest(Episode2);
+		Game.RestorePurchases();
+		Assert.True(Game.IsFullVersion);
+	}
+
 	[Theory]
 	[InlineData(false, true, "Thank you for your purchase!")]
 	[InlineData(true, true, "Your purchases have been restored!")]

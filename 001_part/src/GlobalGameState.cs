@@ -70,7 +70,7 @@ public class GlobalGameState : MonoBehaviour {
 	private bool _lowLOD;
 	public bool IsLowLevelOfDetail{
 		get{
-			CalculateLOD();
+			if(!_lowLOD) CalculateLOD();
 			return _lowLOD;
 		}
 	}

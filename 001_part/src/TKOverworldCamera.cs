@@ -107,13 +107,13 @@ public class TKOverworldCamera : MonoBehaviour {
 			
 			// An axis is frozen only when the view edge has passed its limit and the drag heads
 			// further out; drags back in still move.
-			if(bottomLeft.x >= clampBottomLeft.x && movePosition.x >= transform.position.x) {
+			if(bottomLeft.x <= clampBottomLeft.x && movePosition.x <= transform.position.x) {
 				movePosition.x = last.x;
 			}
 			if(bottomLeft.y <= clampBottomLeft.y && movePosition.y <= transform.position.y) {
 				movePosition.y = last.y;
 			}
-			if(topRight.x <= clampTopRight.x && movePosition.x <= transform.position.x) {
+			if(topRight.x >= clampTopRight.x && movePosition.x >= transform.position.x) {
 				movePosition.x = last.x;
 			}
 			if(topRight.y >= clampTopRight.y && movePosition.y >= transform.position.y) {

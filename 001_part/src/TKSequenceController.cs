@@ -45,9 +45,9 @@ public class TKSequenceController : MonoBehaviour
 			bridgeLight.GetComponent<Light>().intensity = 0.32f;
 		}
 		
+		_startTime = Time.time;
 		if(StartAutomatically && Sequence != null)
 		{
-			_startTime = Time.time;
 			Sequence.Play();	
 			if(_audio != null)
 				_audio.Play();
@@ -58,7 +58,7 @@ public class TKSequenceController : MonoBehaviour
 	
 	private void Update ()
 	{
-		// Auto-ends once CinematicTime seconds have passed since playback; resetting the start
+		// Auto-ends once CinematicTime seconds have passed since Awake; resetting the start
 		// time stops EndSequence firing every frame.
 		if(Time.time > CinematicTime + _startTime)
 		{

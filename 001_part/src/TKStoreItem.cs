@@ -85,7 +85,9 @@ public class TKStoreItem : MonoBehaviour
 	
 	}
 	
-	void OnDestoy()
+	void OnDestroy()
 	{
+		GlobalGameState.Instance.OnItemPurchase -= HandleOnItemPurchase;
+		GlobalGameState.Instance.OnItemRestore -= HandleOnItemRestore;
 	}
 }

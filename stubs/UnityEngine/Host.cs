@@ -19,7 +19,10 @@ namespace UnityEngine
 		/// <summary>Empties the world: objects, scenes, clock, input and logs.</summary>
 		public static void Reset()
 		{
-			foreach (var go in Scene.objects.Where(g => g.transform.parent == null).ToList()) Scene.DestroyNow(go);
+			// Again while an OnDestroy made new objects (an Instance getter, say).
+			List<GameObject> roots;
+			while ((roots = Scene.objects.Where(g => g.transform.parent == null).ToList()).Count > 0)
+				foreach (var go in roots) Scene.DestroyNow(go);
 			Scene.Reset();
 			Graphics.blits.Clear();
 			Physics.Reset();
