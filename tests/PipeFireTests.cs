@@ -80,12 +80,17 @@ public class PipeFireTests : World
 
 	static TeleKinesis FlammableCrate(Vector3 at)
 	{
-		GameObject go = Crate("crate", at);
-		go.layer = 9;
-		go.rigidbody.useGravity = false;
-		go.AddComponent<MeshRenderer>().material.SetFloat("_echoMix", 0f);
-		var tk = go.AddComponent<TeleKinesis>();
-		tk.Flammable = true;
+		TeleKinesis tk = null;
+		Host.Build(() =>
+		{
+			GameObject go = Crate("crate", at);
+			go.layer = 9;
+			go.rigidbody.useGravity = false;
+			go.AddComponent<MeshRenderer>().material.SetFloat("_echoMix", 0f);
+			tk = go.AddComponent<TeleKinesis>();
+			tk.Flammable = true;
+			tk.clipBurningLoop = new AudioClip();
+		});
 		return tk;
 	}
 
@@ -178,7 +183,7 @@ public class PipeFireTests : World
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void FireSetsAFlammableCrateAlightAndItBurnsUpAfter15sUnlessWaterPutsItOut(bool doused)
+	public void FireSetsAFlammableCrateAlightAndItBurnsUp15sAfterUnlessWaterPutsItOut(bool doused)
 	{
 		TeleKinesis crate = FlammableCrate(new Vector3(1.2f, 0, 0));
 		Spawn(fire, Vector3.zero);
@@ -188,12 +193,36 @@ public class PipeFireTests : World
 		{
 			Spawn(water, new Vector3(9, 0, 0));
 			crate.transform.position = new Vector3(9.8f, 0, 0);
+			Host.RunFor(1f);
+			crate.HitFireOrLaser(); // lit again while it stays in the water
+			Host.RunFor(1f);
+			Assert.False(crate.IsOnFire || crate.GetComponents<AudioSource>().Any(a => a.isPlaying));
+			crate.transform.position = new Vector3(20, 0, 0);
+			crate.HitFireOrLaser(); // out of the water: it burns up 15 s from now
 		}
 		Host.RunFor(14.9f);
-		Assert.True(crate != null);
-		Assert.Equal(!doused, crate.IsOnFire);
+		Assert.True(crate != null && crate.IsOnFire);
 		Host.RunFor(2f);
-		Assert.Equal(doused, crate != null);
+		Assert.True(crate == null);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void PipeWithoutTelekinesisJoinsAFeedThatFlowsLaterAndLeavesIt()
+	{
+		var valve = new GameObject("valve").AddComponent<Valve>();
+		TKPipe a = Pipe("A", Vector3.zero, S.Water, false, false, End.Right);
+		a.FlowReceiver = valve;
+		TKPipe b = Pipe("B", new Vector3(2.1f, 0.1f, 0), S.Water, false, false, End.Left);
+		b.IsStatic = false; // carried by a lift, not by telekinesis
+		Host.Frames(3);
+		valve.OnActivated(null);
+		Host.Frames(3);
+		Assert.True(b.IsFlowing);
+		b.transform.position = new Vector3(10, 0, 0);
+		Host.Frames(3);
+		Assert.False(b.IsFlowing);
+		Assert.True(a.PipeEnds[0].IsOpen && b.PipeEnds[0].IsOpen);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -52,13 +52,14 @@ public class TelekinesisTests : World
 	static Vector3 Up(GameObject c, float y) { return c.transform.position + Vector3.up * y; }
 
 	// A finger down on a crate, moved in ten steps to a world point, held a while, released.
-	static void Drag(GameObject c, Vector3 to, float hold)
+	static void Drag(GameObject c, Vector3 to, float hold, System.Action beforeUp = null)
 	{
 		Vector3 from = c.transform.position;
 		Host.TouchDown(0, At(from));
 		Host.Frame();
 		for (int i = 1; i <= 10; i++) { Host.TouchMove(0, At(Vector3.Lerp(from, to, i / 10f))); Host.Frame(); }
 		Host.RunFor(hold);
+		beforeUp?.Invoke();
 		Host.TouchUp(0);
 		Host.Frame();
 	}
@@ -155,8 +156,8 @@ public class TelekinesisTests : World
 		Level(new Vector3(-2, 1, 0));
 		GameObject crate = TKCrate(1, 2f);
 		var tk = crate.GetComponent<TeleKinesis>();
-		Drag(crate, Up(crate, 2f), 0.5f);
-		tk.positionLocked(true); // as TKPipeEnd does when its ends snap
+		Drag(crate, Up(crate, 2f), 0.5f, () => tk.positionLocked(true)); // as TKPipeEnd does when its ends snap
+		Assert.Equal(new[] { "LiftBegin", "LiftEnd" }, spy.Got);
 		Vector3 at = crate.transform.position;
 		Assert.Equal(1f, Meter(), 3);
 		Assert.Equal(at, crate.transform.position);
@@ -166,6 +167,18 @@ public class TelekinesisTests : World
 		tk.positionLocked(); // a free crate refunds what it never took: capped at MaxEnergy
 		Drag(crate, Up(crate, 1f), 0.5f);
 		Assert.Equal(0.6f, Meter(), 3);
+	}
+
+	[Fact]
+	public void ABodyWithTwoCollidersOnACrateCountsOnce()
+	{
+		Level(new Vector3(-2, 1, 0));
+		var tk = TKCrate(1, 2f).GetComponent<TeleKinesis>();
+		GameObject body = Crate("body", new Vector3(1, 1.6f, 0), 3f);
+		body.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1, 1);
+		Host.RunFor(1f);
+		Assert.Equal(5f, tk.CombinedMass);
+		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]

@@ -31,7 +31,7 @@ public class TKElemental : MonoBehaviour {
 	}
 
 	// Use this for initialization
-	void start () {
+	protected virtual void Start () {
 		_isActivated = ActiveAtStart;
 	}
 

@@ -25,9 +25,9 @@ public class TKFire : TKElemental {
 	
 	void OnTriggerStay(Collider other) {
 		
-		// While overlapping, checks are throttled to one every 0.5 s for this fire across all
-		// colliders.
-		if (Time.time > _lastRayCast + _rayCastInterval) {
+		// While overlapping, checks are throttled to one step every 0.5 s for this fire; every
+		// collider staying in that step is checked.
+		if (Time.time > _lastRayCast + _rayCastInterval || Time.time == _lastRayCast) {
 			CheckElementalCollision(other);
 			_lastRayCast = Time.time;
 		}		

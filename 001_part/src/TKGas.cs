@@ -9,8 +9,8 @@ public class TKGas : TKElemental {
 	private GameObject _player;
 	private TKThirdPersonController _playerController;
 	// Use this for initialization
-	void Start () {
-	
+	protected override void Start () {
+		base.Start();
 	}
 	
 	void Awake () {	
@@ -28,7 +28,8 @@ public class TKGas : TKElemental {
 			return;
 		}
 
-		if (Time.time > _lastRayCast + _rayCastInterval) {
+		// Every collider staying in the step the timer runs out is checked, not only the first.
+		if (Time.time > _lastRayCast + _rayCastInterval || Time.time == _lastRayCast) {
 			CheckElementalCollision(other);
 			_lastRayCast = Time.time;
 		}		

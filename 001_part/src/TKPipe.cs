@@ -71,6 +71,15 @@ public class TKPipe : MonoBehaviour
         _audio.volume = 1f;
     }
 
+    void OnDestroy()
+    {
+        if (FlowReceiver != null)
+        {
+            FlowReceiver.OnActivate -= HandleOnActivate;
+            FlowReceiver.OnDeactivate -= HandleOnDeactivate;
+        }
+    }
+
     // Update is called once per frame
     void FixedUpdate()
     {

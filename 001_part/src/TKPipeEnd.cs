@@ -357,9 +357,16 @@ public class TKPipeEnd : MonoBehaviour
                     if (_parentPipe.IsStatic == false)
                     {
                         _parentPipe.rigidbody.position = _parentPipe.rigidbody.position + move;
-                        // Unlike OnTriggerEnter, this assumes every non-static pipe has a
-                        // TeleKinesis component.
-                        _parentPipe.transform.GetComponent<TeleKinesis>().positionLocked(true);
+                        TeleKinesis tk = _parentPipe.transform.GetComponent<TeleKinesis>();
+                        if (tk != null)
+                        {
+                            tk.positionLocked(true);
+                        }
+                        else {
+                            _parentPipe.tag = "Untagged";
+                            _parentPipe.rigidbody.useGravity = false;
+                            _parentPipe.rigidbody.isKinematic = true;
+                        }
                     }
 
                     ConnectedPipeEnd = otherPipeEnd;
@@ -416,9 +423,10 @@ public class TKPipeEnd : MonoBehaviour
                 _parentPipe.IsFlowing = false;
             }
 
-            if (_parentPipe.IsStatic == false)
+            TeleKinesis tk = _parentPipe.transform.GetComponent<TeleKinesis>();
+            if (_parentPipe.IsStatic == false && tk != null)
             {
-                _parentPipe.transform.GetComponent<TeleKinesis>().positionUnlocked();
+                tk.positionUnlocked();
             }
 
             _isFlowingIn = false;

@@ -9,9 +9,9 @@ public class TKWater : TKElemental
     private float _rayCastInterval = 0.5f;
     private float _lastCastTime;
 
-    private void Start()
+    protected override void Start()
     {
-
+        base.Start();
     }
 
     private void OnTriggerEnter(Collider other)
@@ -22,8 +22,8 @@ public class TKWater : TKElemental
     private void OnTriggerStay(Collider other)
     {
         // While an object stays in the water, the check repeats only once per _rayCastInterval,
-        // using the timestamp that FixedUpdate advances.
-        if (Time.time >= _lastRayCast + _rayCastInterval)
+        // in the step where FixedUpdate has just advanced the timestamp.
+        if (Time.time == _lastRayCast)
         {
             this.CheckElementalCollision(other);
         }

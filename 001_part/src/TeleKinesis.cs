@@ -303,9 +303,9 @@ public class TeleKinesis : MonoBehaviour
 		PlayAudioClip(clipCrateCollision, 0.4f);
 
 
-		if( collision.rigidbody ) {
-			// Hashtable.Add throws if the same body is added again before OnCollisionExit has
-			// removed it.
+		// A body already counted (another of its colliders, or an exit that was missed) is not
+		// added again.
+		if( collision.rigidbody && !_passengers.ContainsKey(collision.transform.GetInstanceID()) ) {
 			_passengers.Add(collision.transform.GetInstanceID(), collision.rigidbody.mass);
 			_combinedMass += collision.rigidbody.mass;
 		}
@@ -390,6 +390,10 @@ public class TeleKinesis : MonoBehaviour
 	public void positionLocked()
 	{
 		isControlled = false;
+		if(isMoving) {
+			kyleModel.SendMessage("LiftEnd", transform);
+			audioLiftLoop.Stop();
+		}
 		isMoving = false;
 		rigidbody.isKinematic = false;
 		rigidbody.velocity = Vector3.zero;
@@ -466,7 +470,7 @@ public class TeleKinesis : MonoBehaviour
 
 	void BurnUpCrate()
 	{
-		// HitWater clears the flag, so a crate that was extinguished ignores the pending burn.
+		// HitWater clears the flag and cancels this pending burn.
 		if(_isOnFire) {
 			// blokky platforms macro to tween the shader
 			if(crateRenderer.material.HasProperty("_echoMix")) {
@@ -512,6 +516,8 @@ public class TeleKinesis : MonoBehaviour
 				Destroy(_fireInstance, 1);
 			}
 
+			audioBurnLoop.Stop();
+			CancelInvoke("BurnUpCrate");
 			PlayAudioClip(clipFireExtinguish, 1f);
 		}
 	}

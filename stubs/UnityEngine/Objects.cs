@@ -240,5 +240,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Scene.StartCoroutine(this, routine, null); }
 
 		public void Invoke(string methodName, float time) { Scene.AddInvoke(this, methodName, time, -1f); }
+		public void CancelInvoke(string methodName) { Scene.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
 	}
 }
