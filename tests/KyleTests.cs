@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,8 +8,10 @@ public class KyleTests : World
 {
 	static readonly Vector2 Right = new Vector2(700, 400), Left = new Vector2(100, 400);
 	TKThirdPersonController _kyle;
+	Type _type = typeof(TKThirdPersonController);
+	dynamic _ctl;
 	TKCamera _cam;
-	Transform Kyle { get { return _kyle.transform; } }
+	Transform Kyle { get { return ((Component)_ctl).transform; } }
 
 	/// <summary>GameState, Kyle (feet at x, 0) with every clip, the main camera with TKCamera, a touch
 	/// layer, and blocks given as x0, x1, top, bottom.</summary>
@@ -33,11 +36,13 @@ public class KyleTests : World
 			k.AddComponent<BoxCollider>().center = Vector3.up;
 			k.AddComponent<AudioSource>();
 			var anim = k.AddComponent<Animation>();
-			_kyle = k.AddComponent<TKThirdPersonController>();
-			foreach (var f in typeof(TKThirdPersonController).GetFields())
+			Component ctl = k.AddComponent(_type);
+			_ctl = ctl;
+			_kyle = ctl as TKThirdPersonController;
+			foreach (var f in _type.GetFields())
 			{
-				if (f.FieldType == typeof(AnimationClip)) { var c = new AnimationClip(f.Name, 0.5f); anim.AddClip(c, f.Name); f.SetValue(_kyle, c); }
-				if (f.FieldType == typeof(AudioClip[])) f.SetValue(_kyle, new[] { new AudioClip(f.Name, 1f) });
+				if (f.FieldType == typeof(AnimationClip)) { var c = new AnimationClip(f.Name, 0.5f); anim.AddClip(c, f.Name); f.SetValue(ctl, c); }
+				if (f.FieldType == typeof(AudioClip[])) f.SetValue(ctl, new[] { new AudioClip(f.Name, 1f) });
 			}
 			new GameObject("Touch").AddComponent<TKTouchLayer>().draggableLayer = 1 << 9;
 		});
@@ -204,5 +209,123 @@ public class KyleTests : World
 		}
 		Assert.True(_cam.transform.position.x > 0.5f);
 		Assert.Equal(0f, Kyle.position.x);
+	}
+
+	// Older controller copies (J11): Kyle walks by the button messages; the backup copy takes his
+	// position at the capsule's middle.
+
+	/// <summary>Level with the given controller on Kyle.</summary>
+	void Old(Type t, params float[] blocks)
+	{
+		_type = t;
+		Level(blocks);
+		if (t != typeof(TKThirdPersonController_backup)) return;
+		Kyle.position = Vector3.up;
+		((CharacterController)Kyle.collider).center = Vector3.zero;
+		Kyle.GetComponent<BoxCollider>().center = Vector3.zero;
+	}
+
+	/// <summary>Holds the walk input toward dir, or releases it for 0.</summary>
+	void Press(int dir)
+	{
+		if (_kyle != null && dir == 0) _kyle.onFingerMovementRelease();
+		else if (_kyle != null) _kyle.onFingerMovementPress(new Vector3(dir * 1000, 0, 0));
+		else if (dir == 0) { _ctl.onRightReleased(null); _ctl.onLeftReleased(null); }
+		else if (dir > 0) _ctl.onRightPressed(null);
+		else _ctl.onLeftPressed(null);
+	}
+
+	[Theory]
+	[InlineData(typeof(TKThirdPersonController_backup))]
+	[InlineData(typeof(TKThirdPersonController_012613))]
+	public void OlderControllersTurnBackWhenTheOtherButtonIsPressedAtFullSpeed(Type t)
+	{
+		Old(t, -20, 20, 0, -1);
+		Press(1);
+		Host.RunFor(1f);
+		float x = Kyle.position.x;
+		Press(0);
+		Press(-1);
+		Host.RunFor(1f);
+		Assert.True(Kyle.position.x < x - 1f, Kyle.position.ToString("F2"));
+	}
+
+	class FallDamage : MonoBehaviour
+	{
+		public int count;
+		void PlayerFallDamage() { count++; }
+	}
+
+	[Theory]
+	[InlineData(typeof(TKThirdPersonController_backup))]
+	[InlineData(typeof(TKThirdPersonController_012613))]
+	public void OlderControllersDealFallDamageOnLandingFromAHeight(Type t)
+	{
+		Old(t, -10, 10, 0, -1);
+		Kyle.position += new Vector3(0, 8, 0);
+		var damage = Kyle.gameObject.AddComponent<FallDamage>();
+		Host.RunFor(2f);
+		Assert.Equal(1, damage.count);
+	}
+
+	[Theory]
+	[InlineData(-1, -0.4f, 3, 6)]
+	[InlineData(0.4f, 1, -6, -3)]
+	public void BackupLedgeJumpAtAngleZeroLandsByTheNearEdge(float f0, float f1, float x0, float x1)
+	{
+		Old(typeof(TKThirdPersonController_backup), f0, f1, 0, -1);
+		int dir = x0 > 0 ? 1 : -1;
+		var ledge = new LedgeJumpEvent { CanJump = true, Direction = dir > 0 ? ledgeTrigger.TriggerDirection.Right : ledgeTrigger.TriggerDirection.Left };
+		ledge.HitObject = Box("ledge", new Vector3((x0 + x1) / 2, -2.5f, 0), new Vector3(x1 - x0, 1, 2)).transform;
+		Press(dir);
+		_ctl.OnHitLedge(ledge);
+		Press(0);
+		Host.RunFor(2f);
+		Assert.Equal(-1f, Kyle.position.y, 1);
+		Assert.InRange(Kyle.position.x * dir, 3f, 4f);
+	}
+
+	[Theory]
+	[InlineData(typeof(TKThirdPersonController_backup), false)]
+	[InlineData(typeof(TKThirdPersonController_backup), true)]
+	[InlineData(typeof(TKThirdPersonController_012613), false)]
+	[InlineData(typeof(TKThirdPersonController_012613), true)]
+	[InlineData(typeof(TKThirdPersonController), true)]
+	public void HiddenKyleHoldsStillAndGoesOnWhenShown(Type t, bool hop)
+	{
+		Old(t, -10, 20, 0, -1, hop ? 3 : 20, 25, 0.8f, -1);
+		new GameObject("rootJoint").AddComponent<SkinnedMeshRenderer>();
+		Press(1);
+		for (int i = 0; i < 100 && !_ctl.IsJumping(); i++) Host.Frame();
+		Host.Frames(3);
+		_ctl.HidePlayer();
+		Host.RunFor(0.5f);
+		Vector3 p = Kyle.position;
+		Host.RunFor(1f);
+		Assert.True((Kyle.position - p).magnitude < 0.01f, Kyle.position.ToString("F2"));
+		if (hop) Press(0);
+		_ctl.ShowPlayer();
+		Host.RunFor(0.5f);
+		Assert.False(_ctl.IsJumping());
+		Assert.True(hop ? Kyle.position.y < p.y : Kyle.position.x > p.x + 0.5f, Kyle.position.ToString("F2"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void TouchLayerWithoutKyleStillPansTheCamera()
+	{
+		Host.Build(() =>
+		{
+			GameObject cam = Obj("Main Camera", new Vector3(0, 2, -10));
+			cam.tag = "MainCamera";
+			cam.AddComponent<Camera>();
+			_cam = cam.AddComponent<TKCamera>();
+			new GameObject("Touch").AddComponent<TKTouchLayer>();
+		});
+		Host.TouchDown(0, Right);
+		Host.Frame();
+		TwoFingers(true);
+		Assert.True(_cam.HasPanned);
+		Assert.Empty(Host.Exceptions);
 	}
 }

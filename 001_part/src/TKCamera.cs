@@ -258,7 +258,8 @@ public class TKCamera : MonoBehaviour
 														  movePosition.y,
 														  movePosition.z),
 											  Time.deltaTime*panDamping);
-			ManualCameraOffset = transform.position-target.position;
+			if(target != null)
+				ManualCameraOffset = transform.position-target.position;
 		}
 		else
 		{

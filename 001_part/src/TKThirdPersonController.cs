@@ -184,6 +184,7 @@ public class TKThirdPersonController : MonoBehaviour
         // of this one.
         GameObject.Find("rootJoint").GetComponent<SkinnedMeshRenderer>().enabled = false;
         isControllable = false;
+        verticalSpeed = Vector3.zero;
     }
 
     public void ShowPlayer()

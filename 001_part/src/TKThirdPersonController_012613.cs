@@ -9,7 +9,7 @@ public class TKThirdPersonController_012613 : MonoBehaviour {
 	public float landAnimationSpeed = 1.0f;
 	
 	public float walkSpeed = 2.0f;
-	private float rotateSpeed = 1.0f;
+	private float rotateSpeed = 900.0f;
 	public float jumpHeight = 3.0f;
 	
 	public float gravity = 10.0f;
@@ -78,6 +78,7 @@ public class TKThirdPersonController_012613 : MonoBehaviour {
 		GameObject.Find("rootJoint").GetComponent<SkinnedMeshRenderer>().enabled = false;
 		// isControllable false also stops ApplyGravity from changing vertical speed.
 		isControllable = false;
+		verticalSpeed = Vector3.zero;
 	}
 	
 	public void ShowPlayer()
@@ -128,6 +129,10 @@ public class TKThirdPersonController_012613 : MonoBehaviour {
 			h = 1.0f * walkSpeed;
 		}
 		else
+		{
+			h = 0f;
+		}
+		if(!isControllable)
 		{
 			h = 0f;
 		}
@@ -709,11 +714,12 @@ public class TKThirdPersonController_012613 : MonoBehaviour {
 			isFalling = false;
 		}
 		
-		// Check for fall
-		if(verticalSpeed.y < -10f && IsFalling() && collisionFlags == CollisionFlags.Below)
+		// Check for fall; collisionFlags still holds the previous Move here, so the hit's own
+		// normal tells a landing on the floor
+		if(verticalSpeed.y < -10f && IsFalling() && hit.normal.y > 0.7f)
 		{
-			// Fires only when falling faster than 10 with contact only below. PlayerFallDamage
-			// must have a receiver on this object.
+			// Fires only when falling faster than 10 onto the floor. PlayerFallDamage must have a
+			// receiver on this object.
 			SendMessage("PlayerFallDamage");
 		}
 		

@@ -32,7 +32,7 @@ public class TKThirdPersonController_backup : MonoBehaviour
 	
 	// The gravity for the character
 	public float gravity = 10.0f;
-	private float rotateSpeed = 1.0f;
+	private float rotateSpeed = 900.0f;
 
 	public float speedSmoothing = 10f;
 	
@@ -111,6 +111,7 @@ public class TKThirdPersonController_backup : MonoBehaviour
 	public void HidePlayer() {
 		GameObject.Find("rootJoint").GetComponent<SkinnedMeshRenderer>().enabled = false;
 		isControllable = false;
+		verticalSpeed = Vector3.zero;
 	}
 
 	public void ShowPlayer() {
@@ -148,6 +149,10 @@ public class TKThirdPersonController_backup : MonoBehaviour
 		} else if(isMovingRight) {
 			h = walkSpeed;
 		} else {
+			h = 0;
+		}
+
+		if(!isControllable) {
 			h = 0;
 		}
 
@@ -252,7 +257,7 @@ public class TKThirdPersonController_backup : MonoBehaviour
 		TKUtil.Log("height: " + height);
 
 		float xStart = transform.position.x;
-		float xEnd = ledge.HitObject.collider.bounds.min.x;
+		float xEnd = ledge.Direction == ledgeTrigger.TriggerDirection.Left ? ledge.HitObject.collider.bounds.max.x : ledge.HitObject.collider.bounds.min.x;
 		float distance = xEnd - xStart;
 
 		TKUtil.Log("distance: " + distance);
@@ -289,7 +294,7 @@ public class TKThirdPersonController_backup : MonoBehaviour
 
 			// This is real only when the adjusted height is zero or below, that is, when the ledge
 			// top is no higher than yStart plus topY.
-			float t = Mathf.Sqrt(-1f * height * 2f * gravity);
+			float t = Mathf.Sqrt(-1f * height * 2f / gravity);
 			velX = distance / t;
 
 			TKUtil.Log("height: " + height + ", time: " + t + ", velX: " + velX);
@@ -499,9 +504,9 @@ public class TKThirdPersonController_backup : MonoBehaviour
 			isFalling = false;
 		}
 
-		// This is an equality test, not a mask test: a hit that also touches sides deals no fall
-		// damage.
-		if(verticalSpeed.y < -10f && IsFalling() && collisionFlags == CollisionFlags.CollidedBelow) {
+		// collisionFlags still holds the previous Move here, so the hit's own normal tells a landing
+		// on the floor.
+		if(verticalSpeed.y < -10f && IsFalling() && hit.normal.y > 0.7f) {
 			SendMessage("PlayerFallDamage");
 		}
 

@@ -85,7 +85,8 @@ public class TKTouchLayer : MonoBehaviour {
 
 	void Awake ()
 	{
-		_player = GameObject.Find("Kyle").GetComponent<TKThirdPersonController>();
+		GameObject kyle = GameObject.Find("Kyle");
+		_player = kyle != null ? kyle.GetComponent<TKThirdPersonController>() : null;
 		_cam = Camera.mainCamera.GetComponent<TKCamera>();
 
 		if(_player != null)

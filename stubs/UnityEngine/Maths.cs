@@ -131,7 +131,8 @@ namespace UnityEngine
 			Vector3 axis = Cross(from, to);
 			if (axis.sqrMagnitude < 1e-12f)
 			{
-				axis = Cross(from, Mathf.Abs(from.y) < 0.99f ? up : right);
+				// Opposite directions: a level one turns about the vertical, as a character turns round.
+				axis = Mathf.Abs(from.y) < 0.99f ? Cross(Cross(from, up), from) : Cross(from, right);
 			}
 			Vector3 dir = Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis.normalized) * from;
 			return dir * newMag;
