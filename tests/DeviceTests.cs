@@ -143,6 +143,19 @@ public class DeviceTests : DeviceWorld
 	}
 
 	[Fact]
+	public void ElevatorWithoutPingPongStopsAtItsLastWaypoint()
+	{
+		var lift = new GameObject("lift").AddComponent<TKElevator>();
+		lift.ActivateButtons = new Transform[0];
+		lift.Waypoints = new[] { 0f, 1f };
+		lift.PingPong = false;
+		lift.startAutomatically = true;
+		Host.RunFor(3f);
+		Near(1f, lift.transform.position.y);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void ElevatorWithOneWaypointLogsTheError()
 	{
 		var lift = new GameObject("lift").AddComponent<TKElevator>();
@@ -192,6 +205,7 @@ public class DeviceTests : DeviceWorld
 			move = Lever("move");
 			drop = Lever("drop");
 			GameObject go = Obj("claw", new Vector3(0, 5, 0));
+			go.transform.rotation = Quaternion.Euler(0, 195, 0);
 			claw = go.AddComponent<TKTheClaw>();
 			claw.MoveReceiver = move;
 			claw.DropReceiver = drop;
@@ -216,7 +230,7 @@ public class DeviceTests : DeviceWorld
 		Near(15f, 1f, Quaternion.Angle(claw.leftClaw.rotation, Quaternion.Euler(30, 0, 0)));
 		Near(3f, claw.transform.position.x);
 		Host.RunFor(4f);
-		Assert.Equal(Quaternion.Euler(30, 0, 0), claw.leftClaw.rotation);
+		Assert.True(claw.leftClaw.rotation == Quaternion.Euler(30, 0, 0));
 		Near(0f, claw.transform.position.x);
 		Assert.Equal(new Vector3(0, 3, 0), GameObject.Find("steel(Clone)").transform.position);
 	}

@@ -155,6 +155,24 @@ public class KyleTests : World
 	}
 
 	[Fact]
+	public void StickyPlatformTakesKyleOnceThroughBothItsTriggerAndItsCollider()
+	{
+		Level();
+		GameObject platform = Box("platform", new Vector3(0, -0.5f, 0), new Vector3(4, 1, 2));
+		var trigger = platform.AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.center = Vector3.up;
+		trigger.size = new Vector3(4, 1, 2);
+		platform.AddComponent<Rigidbody>().isKinematic = true;
+		platform.AddComponent<TKStickyPlatform>();
+		Host.Frames(2);
+		platform.transform.position += Vector3.right;
+		Host.Frames(2);
+		Assert.Equal(1f, Kyle.position.x, 3);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void DeathStopsKyleAndGameStateShowsGameOver()
 	{
 		Level(-10, 10, 0, -1);

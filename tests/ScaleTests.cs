@@ -71,10 +71,13 @@ public class ScaleTests : DeviceWorld
 	}
 
 	[Fact]
-	public void PlayerOnTheStickyTriggerWeighsTenAtTheNextHalfSecondReport()
+	public void PlayerOnTheStickyTriggerWeighsTenAtTheNextHalfSecondReportUntilHeLeaves()
 	{
+		GameObject crate = null;
 		Level(() =>
 		{
+			crate = Crate("crate", new Vector3(2, 1.5f, 1.2f), 2);
+			crate.AddComponent<TeleKinesis>();
 			Build(TKScale.ScaleTypeEnum.Weight, 5f);
 			GameObject sticky = Box("sticky", new Vector3(2, 1, 0), new Vector3(2, 1, 2), true);
 			sticky.transform.parent = scale.transform.Find("right arm");
@@ -88,6 +91,9 @@ public class ScaleTests : DeviceWorld
 		Host.RunFor(0.1f);
 		Assert.True(lit[0]);
 		Host.RunFor(1.5f);
+		AssertReads(0);
+		crate.transform.position = new Vector3(9, 0, 0);
+		Host.RunFor(1f);
 		AssertReads(0);
 		Kyle.transform.position = new Vector3(2, 9, 0);
 		Host.RunFor(2f);

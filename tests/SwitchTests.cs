@@ -95,7 +95,7 @@ public class SwitchTests : DeviceWorld
 	}
 
 	[Fact]
-	public void KylePressesTheTriggerPlateWhichReleasesAfterItsDelay()
+	public void KylePressesTheTriggerPlateWhichReleasesAfterItsDelayUnlessHeReturns()
 	{
 		GameObject kyle = PlayerBody(new Vector3(0, 10, 0));
 		TKPushButton plate = Plate(1f);
@@ -104,6 +104,11 @@ public class SwitchTests : DeviceWorld
 		Host.Frame();
 		kyle.transform.position = new Vector3(0, 1, 0);
 		Host.Frames(2);
+		Assert.Equal(new[] { 1, 0 }, n);
+		kyle.transform.position = new Vector3(0, 10, 0);
+		Host.RunFor(0.5f);
+		kyle.transform.position = new Vector3(0, 1, 0);
+		Host.RunFor(1f);
 		Assert.Equal(new[] { 1, 0 }, n);
 		kyle.transform.position = new Vector3(0, 10, 0);
 		Host.RunFor(0.9f);

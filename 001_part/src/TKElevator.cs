@@ -92,12 +92,13 @@ public class TKElevator : MonoBehaviour {
 
 				//Update the current waypoint
 				_currentWaypoint++;
-				// Without PingPong the elevator stops for good at the last waypoint, since Update
-				// returns before moving every frame from then on.
+				// Without PingPong the elevator stops for good at the last waypoint: the target stays
+				// there, and Update returns before moving every frame from then on.
 				if (_currentWaypoint >=_numWaypoints){
 					if (PingPong){
 						_currentWaypoint = 0;
 					}else{
+						_currentWaypoint = _numWaypoints - 1;
 						return;
 					}
 				}

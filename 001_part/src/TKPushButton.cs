@@ -60,6 +60,9 @@ public class TKPushButton : TKReceiver
 	public void PressurePlateDown()
 	{
 		pressCount = pressCount + 1;	
+		// A weight arriving during the release delay cancels the pending pop-up; the plate is
+		// still pressed.
+		isTimerRunning = false;
 		// A second weight landing only raises the count, so linked devices get one activation
 		// however many bodies are on the plate.
 		if(this.isPressed || pressCount > 1)
@@ -68,9 +71,6 @@ public class TKPushButton : TKReceiver
 			return;
 		}
 		
-		// A weight arriving during the release delay cancels the pending pop-up and reactivates
-		// the plate.
-		isTimerRunning = false;
 		this.isPressed = true;
 		gameObject.animation.CrossFade("PressurePlateDown");
 		audio.Play();

@@ -74,13 +74,15 @@ public class TKScalePan : MonoBehaviour
         if (tk != null)
         {
             // The leaving object's list is reset to just its own mass, and the pan's whole table
-            // is cleared. Objects still touching add themselves again on their next
-            // OnCollisionStay.
+            // is cleared but for the player, whom only his trigger exit removes. Objects still
+            // touching add themselves again on their next OnCollisionStay.
             tk.Passengers.Clear();
             tk.Passengers[tk.GetInstanceID()] = tk.rigidbody.mass;
         }
 
+        object player = _passengers[123];
         _passengers.Clear();
+        if (player != null) _passengers[123] = player;
     }
 
     public void PlayerEnterTrigger()

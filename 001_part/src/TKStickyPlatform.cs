@@ -53,9 +53,8 @@ public class TKStickyPlatform : MonoBehaviour
 	{
 		if(other.tag == "Player" || other.gameObject.layer == LayerMask.NameToLayer("Moveable"))
 		{
-			// Keyed by instance id; Hashtable.Add throws if the same object is already present,
-			// e.g. touching both trigger and collider.
-			_passengers.Add(other.gameObject.GetInstanceID(), other.transform);
+			// Keyed by instance id, so an object touching both trigger and collider is held once.
+			_passengers[other.gameObject.GetInstanceID()] = other.transform;
 			
 			if(other.tag == "Player") 
 			{
@@ -87,7 +86,7 @@ public class TKStickyPlatform : MonoBehaviour
 	{
 		if(other.gameObject.tag == "Player" || other.gameObject.layer == LayerMask.NameToLayer("Moveable"))
 		{
-			_passengers.Add(other.gameObject.GetInstanceID(), other.transform);
+			_passengers[other.gameObject.GetInstanceID()] = other.transform;
 			
 			if(other.gameObject.tag == "Player") 
 			{

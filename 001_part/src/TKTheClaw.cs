@@ -153,7 +153,7 @@ public class TKTheClaw : MonoBehaviour
                 rightClaw.rotation = Quaternion.RotateTowards(rightClaw.rotation, this._rightOpenRotation, 20 * Time.deltaTime);
 
                 // Only the left claw's rotation decides when opening ends.
-                if (TKUtil.VectorsEqual(leftClaw.rotation.eulerAngles, this._leftOpenRotation.eulerAngles, 0.01f))
+                if (leftClaw.rotation == this._leftOpenRotation)
                 {
                     this._clawOpen = true;
                 }
@@ -163,9 +163,9 @@ public class TKTheClaw : MonoBehaviour
                 leftClaw.rotation = Quaternion.RotateTowards(leftClaw.rotation, this._leftClosedRotation, 20 * Time.deltaTime);
                 rightClaw.rotation = Quaternion.RotateTowards(rightClaw.rotation, this._rightClosedRotation, 20 * Time.deltaTime);
 
-                // Quaternion.Equals compares components exactly, so closing ends only when the
-                // left claw matches the stored rotation.
-                if (leftClaw.rotation.Equals(this._leftClosedRotation))
+                // Quaternion == allows for float rounding, so closing ends once the left claw is
+                // back at the stored rotation.
+                if (leftClaw.rotation == this._leftClosedRotation)
                 {
                     this._clawOpen = false;
                     this._clawState = ClawStateEnum.Reloading;
