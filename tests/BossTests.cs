@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J20: the boss fight (TKBossScript, TKBossArm, the laser) and the shield (ShieldBrain).</summary>
+/// <summary>The boss fight (TKBossScript, TKBossArm, the laser) and the shield (ShieldBrain).</summary>
 public class BossTests : World
 {
 	static readonly Vector3 Hidden = new Vector3(0, -100, 0);

@@ -4,7 +4,7 @@ using Boomlagoon.JSON;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J10 cinematic scenes; J14 cinematic and camera-move responders.</summary>
+/// <summary>Cinematic scenes; cinematic and camera-move responders.</summary>
 public class CinematicTests : World
 {
 	USSequencer _sequence;

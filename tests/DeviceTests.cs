@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16: doors, tweens and pistons, the elevator, the gear box, the claw and the breakable wall.</summary>
+/// <summary>Doors, tweens and pistons, the elevator, the gear box, the claw and the breakable wall.</summary>
 public class DeviceTests : DeviceWorld
 {
 	static TKTween Tween(TKTween.Easing ease = TKTween.Easing.Linear, TKTween.TweenWrapMode wrap = TKTween.TweenWrapMode.Clamp, float duration = 2f)

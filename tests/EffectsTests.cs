@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J21: image effects, the line animator, the synapse path animator and the device info label.</summary>
+/// <summary>Image effects, the line animator, the synapse path animator and the device info label.</summary>
 public class EffectsTests : World
 {
 	[Theory]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J14: game events, their dependencies, and the audio and marker responders.</summary>
+/// <summary>Game events, their dependencies, and the audio and marker responders.</summary>
 public class GameEventTests : World
 {
 	static T Event<T>(string name, params TKGameEvent[] dependencies) where T : TKGameEvent

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J8 help slides and help text, J9 credits.</summary>
+/// <summary>Help slides and help text, credits.</summary>
 public class HelpCreditsTests : World
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 and J12: Kyle walks, jumps and dies by touches and buttons; the camera follows, pans and zooms.</summary>
+/// <summary>Kyle walks, jumps and dies by touches and buttons; the camera follows, pans and zooms.</summary>
 public class KyleTests : World
 {
 	static readonly Vector2 Right = new Vector2(700, 400), Left = new Vector2(100, 400);
@@ -229,7 +229,7 @@ public class KyleTests : World
 		Assert.Equal(0f, Kyle.position.x);
 	}
 
-	// Older controller copies (J11): Kyle walks by the button messages; the backup copy takes his
+	// Older controller copies: Kyle walks by the button messages; the backup copy takes his
 	// position at the capsule's middle.
 
 	/// <summary>Level with the given controller on Kyle.</summary>

@@ -4,7 +4,7 @@ using Boomlagoon.JSON;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J19: level end (EndTrigger, TKVictoryTrigger), scoring and saving, death.</summary>
+/// <summary>Level end (EndTrigger, TKVictoryTrigger), scoring and saving, death.</summary>
 public class LevelEndTests : World
 {
 	/// <summary>Settings of 31 levels (30 or fewer load defaults.json): the first `stars` have one star; each has `ku` KU, and 1000 score if stars > 0.</summary>

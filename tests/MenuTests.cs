@@ -53,7 +53,7 @@ static class MenuParts
 	}
 }
 
-/// <summary>J3 main menu, J4 options, J7 message box.</summary>
+/// <summary>Main menu, options, message box.</summary>
 public class MenuTests : World
 {
 	static GameObject Ui() { return new GameObject("UI Root").AddComponent<UICamera>().gameObject; }

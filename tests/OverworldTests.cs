@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J5: the overworld map's nodes, paths and stars, and its camera.</summary>
+/// <summary>The overworld map's nodes, paths and stars, and its camera.</summary>
 public class OverworldTests : World
 {
 	[Fact]

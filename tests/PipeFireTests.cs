@@ -4,7 +4,7 @@ using Xunit;
 using End = TKPipeEnd.PipeTypeEnum;
 using S = TKPipe.SubstanceType;
 
-/// <summary>J18: pipes join and carry gas or water; gas burns; fire kills Kyle and burns crates, debris and ropes; water douses.</summary>
+/// <summary>Pipes join and carry gas or water; gas burns; fire kills Kyle and burns crates, debris and ropes; water douses.</summary>
 public class PipeFireTests : World
 {
 	class Valve : TKReceiver { }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J17: the scale weighs what lies on its pans.</summary>
+/// <summary>The scale weighs what lies on its pans.</summary>
 public class ScaleTests : DeviceWorld
 {
 	static readonly string[] Lights = { "light bottom", "light middle", "light top" };

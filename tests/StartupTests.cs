@@ -39,7 +39,7 @@ static class Scenes
 	public static JSONObject Saved() { return JSONObject.Parse(File.ReadAllText(SavePath)); }
 }
 
-/// <summary>J1 start of the game and J2 level loading.</summary>
+/// <summary>Start of the game and level loading.</summary>
 public class StartupTests : World
 {
 	static GlobalGameState Game { get { return GlobalGameState.Instance; } }

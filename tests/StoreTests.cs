@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J6: buying or restoring the second episode from the PayWall scene.</summary>
+/// <summary>Buying or restoring the second episode from the PayWall scene.</summary>
 public class StoreTests : World
 {
 	const string Episode2 = "com.belvilor.tk.episode2";

@@ -48,7 +48,7 @@ public abstract class DeviceWorld : World
 	}
 }
 
-/// <summary>J15: pressure plates, levers, logic routers, the logic piston and circuits.</summary>
+/// <summary>Pressure plates, levers, logic routers, the logic piston and circuits.</summary>
 public class SwitchTests : DeviceWorld
 {
 	static TKPushButton Plate(float delay = 0)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13: a finger on a crate lifts it through TKTouchLayer; energy is charged and refunded; meter and KU label follow.</summary>
+/// <summary>A finger on a crate lifts it through TKTouchLayer; energy is charged and refunded; meter and KU label follow.</summary>
 public class TelekinesisTests : World
 {
 	class Spy : MonoBehaviour
