@@ -39,12 +39,12 @@ public class EndTrigger : MonoBehaviour
             TKUtil.LogError("End Trigger Requires a Player Object");
     }
 
-    void HandleButtonOnPressurePlateDown(Transform ev)
+    void HandleButtonOnPressurePlateDown(Transform sender)
     {
         _isUnlocked = true;
     }
 
-    void HandleButtonOnPressurePlateUp(Transform ev)
+    void HandleButtonOnPressurePlateUp(Transform sender)
     {
         _isUnlocked = false;
     }

@@ -19,8 +19,7 @@ public class ShieldBrain : EchoGameObject
 	//COLLISION
 	override public void OnCollisionEnter(Collision col)
 	{
-		Vector3 shootdir = new Vector3();
-		shootdir = cachedTransform.position - col.transform.position;
+		Vector3 shootdir = cachedTransform.position - col.transform.position;
 		ShieldHit(curShieldHit,shootdir,1.0f);
 		// Cycles the hit slot through 0..3, so a fifth impact reuses slot 0 and restarts its
 		// ripple.

@@ -89,9 +89,9 @@ public class TKButtonRouter : MonoBehaviour {
 		if (this.includeChildren)
 		{
 			Transform[] transforms = target.GetComponentsInChildren<Transform>();
-			foreach(Transform objs in transforms)
+			foreach(Transform child in transforms)
 			{
-				objs.gameObject.SendMessage(this.onPressFunctionName, gameObject, SendMessageOptions.DontRequireReceiver);
+				child.gameObject.SendMessage(this.onPressFunctionName, gameObject, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		else
@@ -110,9 +110,9 @@ public class TKButtonRouter : MonoBehaviour {
 		if (this.includeChildren)
 		{
 			Transform[] transforms = target.GetComponentsInChildren<Transform>();
-			foreach(Transform objs in transforms)
+			foreach(Transform child in transforms)
 			{
-				objs.gameObject.SendMessage(onReleaseFunctionName, gameObject, 
+				child.gameObject.SendMessage(onReleaseFunctionName, gameObject, 
 										SendMessageOptions.DontRequireReceiver);
 			}
 		}

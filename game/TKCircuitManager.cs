@@ -8,7 +8,7 @@ public class TKCircuitManager : TKReceiver {
 	void Start () {
 		// Every circuit that switches on checks the whole set; the last one fires the manager.
 		foreach (TKCircuit c in Circuits)
-			c.OnActivate += ev => { if (System.Array.TrueForAll(Circuits, x => x.isActivated)) AllNodesConnected(); };
+			c.OnActivate += sender => { if (System.Array.TrueForAll(Circuits, x => x.isActivated)) AllNodesConnected(); };
 	}
 	
 	// Update is called once per frame

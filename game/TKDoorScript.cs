@@ -92,7 +92,7 @@ public class TKDoorScript : MonoBehaviour {
 		
 	}
 	
-	void HandleButtonOnPressurePlateDown (Transform ev)
+	void HandleButtonOnPressurePlateDown (Transform sender)
 	{
 		if(this._isOpen)
 		{	
@@ -121,7 +121,7 @@ public class TKDoorScript : MonoBehaviour {
 		}
 	}
 	
-	void HandleButtonOnPressurePlateUp (Transform ev)
+	void HandleButtonOnPressurePlateUp (Transform sender)
 	{
 		if(!this._isOpen)
 		{

@@ -144,7 +144,7 @@ public class TKElevator : MonoBehaviour {
 		}	
 	}
 	
-	private void HandleButtonOnPressurePlateDown(Transform ev){
+	private void HandleButtonOnPressurePlateDown(Transform sender){
 		TKUtil.Log("Starting Elevator");
 		// Counts held plates so the elevator runs while at least one is pressed.
 		_activeCount++;
@@ -157,7 +157,7 @@ public class TKElevator : MonoBehaviour {
 
 	}
 	
-	private void HandleButtonOnPressurePlateUp(Transform ev){
+	private void HandleButtonOnPressurePlateUp(Transform sender){
 		_activeCount--;
 		if (_activeCount <=0){
 			if (_audio != null){

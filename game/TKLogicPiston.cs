@@ -37,8 +37,8 @@ public class TKLogicPiston : TKReceiver {
 		
 		_receiverSteps = new Hashtable(receivers.Length); 
 		
-		Transform _base = transform.Find("Base");
-		Transform _receiver = transform.Find("Receiver");
+		Transform baseTransform = transform.Find("Base");
+		Transform receiverTransform = transform.Find("Receiver");
 		
 		_audio = gameObject.AddComponent<AudioSource>();
 		_audio.volume = 1f;
@@ -46,8 +46,8 @@ public class TKLogicPiston : TKReceiver {
 		_audio.maxDistance = 500f;
 		
 		// Calculate layer Size
-		float topY = _receiver.collider.bounds.min.y; 
-		float bottomY = _base.collider.bounds.max.y;
+		float topY = receiverTransform.collider.bounds.min.y; 
+		float bottomY = baseTransform.collider.bounds.max.y;
 		
 		float distance = topY - bottomY;
 		
@@ -68,7 +68,7 @@ public class TKLogicPiston : TKReceiver {
 		
 		// Default to bottom so move up
 		float move = _currentStep * _stepDistance;
-		_movePosition = _movePosition = new Vector3(_movePosition.x, _movePosition.y + move, _movePosition.z);
+		_movePosition = new Vector3(_movePosition.x, _movePosition.y + move, _movePosition.z);
 	}
 	
 	void PlayAudioClip (AudioClip clip, float volumeMultiplier) {
@@ -77,12 +77,12 @@ public class TKLogicPiston : TKReceiver {
 		}
 	}
 	
-	void HandleOnActivate (Transform ev)
+	void HandleOnActivate (Transform sender)
 	{
 		PlayAudioClip(StepSound, 0.6f);
 		
 		// The stored float is rounded, so a step amount of 1.6 moves two steps.
-		_currentStep += Mathf.RoundToInt((float)_receiverSteps[ev.GetInstanceID()]); // I do not like doing this but it works
+		_currentStep += Mathf.RoundToInt((float)_receiverSteps[sender.GetInstanceID()]); // I do not like doing this but it works
 		
 		// Wraps past the top; with 4 steps, 3 + 2 = 5 becomes 1. Exactly 4 is kept, and negative
 		// totals are not wrapped.
@@ -101,7 +101,7 @@ public class TKLogicPiston : TKReceiver {
 		_movePosition = new Vector3(_movePosition.x, _movePosition.y + move, _movePosition.z);
 	}
 	
-	void HandleOnDeactivate (Transform ev)
+	void HandleOnDeactivate (Transform sender)
 	{
 	}
 	

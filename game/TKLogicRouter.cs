@@ -33,15 +33,15 @@ public class TKLogicRouter : TKReceiver
         }
     }
 
-    void HandleOnActivate(Transform ev)
+    void HandleOnActivate(Transform sender)
     {
-        _receiverStatus[ev.GetInstanceID()] = true;
+        _receiverStatus[sender.GetInstanceID()] = true;
         RecalculateLogic();
     }
 
-    void HandleOnDeactivate(Transform ev)
+    void HandleOnDeactivate(Transform sender)
     {
-        _receiverStatus[ev.GetInstanceID()] = false;
+        _receiverStatus[sender.GetInstanceID()] = false;
         RecalculateLogic();
     }
 

@@ -21,14 +21,14 @@ public class TKOptionButton : MonoBehaviour {
 		if(!isPressed) {
 		
 			// Needs an object named "Main Camera" that has a TKMenuCamera.
-			TKMenuCamera _cam = GameObject.Find("Main Camera").GetComponent<TKMenuCamera>();
+			TKMenuCamera cam = GameObject.Find("Main Camera").GetComponent<TKMenuCamera>();
 			if(isBackButton) {
 				// Settings are saved when leaving options, not on each change.
 				StartCoroutine(GlobalGameState.Instance.SaveSettings());
-				_cam.ShowMainMenu();
+				cam.ShowMainMenu();
 			}
 			else {
-				_cam.ShowOptions();
+				cam.ShowOptions();
 			}
 		}
 	}

@@ -26,21 +26,21 @@ public class TKOverworld : MonoBehaviour {
 		}
 		
 		int i = 0;
-		JSONArray _levels = _game.GetArray("Levels");
-		for(i = 0; i < _levels.Length; i++) {
+		JSONArray levels = _game.GetArray("Levels");
+		for(i = 0; i < levels.Length; i++) {
 			// Unlocked means completed, one of the first two levels, or the previous level
 			// completed; i <= 1 also keeps i-1 from going below zero.
-			if(_levels[i].Obj["Completed"].Boolean || i <= 1 || _levels[i-1].Obj["Completed"].Boolean) {
-				TKUtil.Log("Setting Node " + _levels[i].Obj["Name"].Str);
-				Transform node = _root.transform.Find("Panel/" + _levels[i].Obj["Name"].Str);
+			if(levels[i].Obj["Completed"].Boolean || i <= 1 || levels[i-1].Obj["Completed"].Boolean) {
+				TKUtil.Log("Setting Node " + levels[i].Obj["Name"].Str);
+				Transform node = _root.transform.Find("Panel/" + levels[i].Obj["Name"].Str);
 				if(node == null) {
-					TKUtil.Log("Couldn't Find " + _levels[i].Obj["Name"].Str);
+					TKUtil.Log("Couldn't Find " + levels[i].Obj["Name"].Str);
 					continue;	
 				}
 				else {
 					// The first level has no incoming path.
 					if(i > 0) {
-						Transform path = _root.transform.Find("Panel/" + _levels[i].Obj["Name"].Str + " Path");
+						Transform path = _root.transform.Find("Panel/" + levels[i].Obj["Name"].Str + " Path");
 						if(path != null) {
 							path.gameObject.SetActive(true);
 						}
@@ -48,22 +48,22 @@ public class TKOverworld : MonoBehaviour {
 					node.gameObject.SetActive(true);
 					node.Find("main circle").gameObject.SetActive(true);
 					
-					if(_levels[i].Obj["Type"].Str != "Cine") {
+					if(levels[i].Obj["Type"].Str != "Cine") {
 						// Nodes without star sprites are skipped.
 						if(node.Find("Star1") == null)
 							continue;
 						
 						// Stars are hidden above the earned count; 2 stars hides Star3 and Star4.
-						if(_levels[i].Obj["Stars"].Number < 1) {
+						if(levels[i].Obj["Stars"].Number < 1) {
 							node.Find("Star1").gameObject.SetActive(false);
 						}
-						if(_levels[i].Obj["Stars"].Number < 2) {
+						if(levels[i].Obj["Stars"].Number < 2) {
 							node.Find("Star2").gameObject.SetActive(false);
 						}
-						if(_levels[i].Obj["Stars"].Number < 3) {
+						if(levels[i].Obj["Stars"].Number < 3) {
 							node.Find("Star3").gameObject.SetActive(false);
 						}
-						if(_levels[i].Obj["Stars"].Number < 4) {
+						if(levels[i].Obj["Stars"].Number < 4) {
 							node.Find("Star4").gameObject.SetActive(false);
 						}
 					}

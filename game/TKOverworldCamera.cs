@@ -164,7 +164,7 @@ public class TKOverworldCamera : MonoBehaviour {
 		}
 		else {
 			// Frame-based Lerp eases toward the target and never quite lands on it.
-			transform.position = Vector3.Lerp(transform.position, new Vector3(movePosition.x, movePosition.y, movePosition.z), Time.deltaTime * panDamping);
+			transform.position = Vector3.Lerp(transform.position, movePosition, Time.deltaTime * panDamping);
 		}
 	}
 	

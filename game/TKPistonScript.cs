@@ -40,7 +40,7 @@ public class TKPistonScript : MonoBehaviour {
         }
     }
 	
-	void HandleOnActivate(Transform ev)
+	void HandleOnActivate(Transform sender)
 	{
         TKUtil.Log("PressurePlateDown Event");
 		tween.TweenStart();
@@ -48,7 +48,7 @@ public class TKPistonScript : MonoBehaviour {
 		
 	}
 	
-	void HandleOnDeactivate(Transform ev){
+	void HandleOnDeactivate(Transform sender){
         TKUtil.Log("PressurePlateUp Event");
 		if (reverseOnDeactivate)
 		{

@@ -14,21 +14,21 @@ public abstract class TKReceiver : MonoBehaviour
 	{
 	}
 	
-	public delegate void EventDelegate(Transform ev);
+	public delegate void EventDelegate(Transform sender);
   public event EventDelegate OnActivate;
 	public event EventDelegate OnDeactivate;
 	/// <summary>
 	/// Raises OnActivate only when at least one listener is attached.
 	/// </summary>
-	public virtual void OnActivated(Transform ev)
+	public virtual void OnActivated(Transform sender)
 	{
 		if (OnActivate != null)
-			OnActivate(ev);
+			OnActivate(sender);
 	}
 	
-	public virtual void OnDeactivated(Transform ev)
+	public virtual void OnDeactivated(Transform sender)
 	{
 		if (OnDeactivate != null)
-			OnDeactivate(ev);
+			OnDeactivate(sender);
 	}
 }

@@ -14,7 +14,7 @@ public class TKReceiverEvent: TKGameEvent {
 	/// An activation that arrives before dependencies are met is dropped, so the receiver must
 	/// activate again afterwards.
 	/// </summary>
-	void HandleReceiverOnActivate(Transform ev) {
+	void HandleReceiverOnActivate(Transform sender) {
 		TKUtil.Log("Received OnActive Event");
 		if (DependenciesMet()) {
 			OnCompleted(this);

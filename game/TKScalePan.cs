@@ -20,7 +20,7 @@ public class TKScalePan : MonoBehaviour
 
     private void Start()
     {
-        _scale = (TKScale)transform.parent.GetComponent<TKScale>();
+        _scale = transform.parent.GetComponent<TKScale>();
         _combinedMass = 0;
         // Matches the empty pan, so nothing is sent until something lands.
         _lastMass = 0;

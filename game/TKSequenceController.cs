@@ -94,26 +94,26 @@ public class TKSequenceController : MonoBehaviour
 	
 	public void EndSequence() 
 	{
-		int currentScene;
+		int levelIndex;
 		
 		// These two cinematics map to fixed level slots 1 and 7; other scenes use their level
 		// index.
 		if(GlobalGameState.Instance.CurrentScene == "Cinematic 1 low")
-			currentScene = 1;
+			levelIndex = 1;
 		else if(GlobalGameState.Instance.CurrentScene == "Cinematic 2")
-			currentScene = 7;
+			levelIndex = 7;
 		else
-			currentScene = GlobalGameState.Instance.GetLevelIndex(GlobalGameState.Instance.CurrentScene);
+			levelIndex = GlobalGameState.Instance.GetLevelIndex(GlobalGameState.Instance.CurrentScene);
 		
 		// Marks the level done before loading, so the next scene sees it completed.
-		GlobalGameState.Instance.Settings["Game"].Obj.GetArray("Levels")[currentScene].Obj["Completed"].Boolean = true;
-		if(currentScene == 1)
+		GlobalGameState.Instance.Settings["Game"].Obj.GetArray("Levels")[levelIndex].Obj["Completed"].Boolean = true;
+		if(levelIndex == 1)
 		{
 			GlobalGameState.Instance.Settings["Game"].Obj["CurrentLevel"].Str = "Atrium";
 			StartCoroutine(GlobalGameState.Instance.SaveSettings());
 			TKLevel.LoadLevel(TKLevel.Level.Atrium);
 		}
-		else if(currentScene == 7 && Application.loadedLevelName == "Cinematic 2")
+		else if(levelIndex == 7 && Application.loadedLevelName == "Cinematic 2")
 		{
 			// Goes through the loading scene with Comic 1 set as the target.
 			StartCoroutine(GlobalGameState.Instance.SaveSettings());

@@ -66,11 +66,11 @@ public class TKTheClaw : MonoBehaviour
         _audio.maxDistance = 500;
     }
 
-    void HandleDropReceiverOnDeactivate(Transform ev)
+    void HandleDropReceiverOnDeactivate(Transform sender)
     {
 
     }
-    void HandleDropReceiverOnActivate(Transform ev)
+    void HandleDropReceiverOnActivate(Transform sender)
     {
         if (_audio.isPlaying)
         {
@@ -93,11 +93,11 @@ public class TKTheClaw : MonoBehaviour
         DropReceiver.Invoke("ResetLever", 1f);
     }
 
-    void HandleMoveReceiverOnDeactivate(Transform ev)
+    void HandleMoveReceiverOnDeactivate(Transform sender)
     {
 
     }
-    void HandleMoveReceiverOnActivate(Transform ev)
+    void HandleMoveReceiverOnActivate(Transform sender)
     {
         if (_audio.isPlaying)
         {

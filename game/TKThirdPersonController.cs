@@ -658,7 +658,7 @@ public class TKThirdPersonController : MonoBehaviour
         RaycastHit hit;
         RaycastHit testHit;
         Vector3 ldgRayDir;
-        Vector3 ldgRayDiff;
+        Vector3 ledgeTestRayDir;
         Vector3 ldgRayOrigin;
 
         if (isMovingRight)
@@ -747,14 +747,14 @@ public class TKThirdPersonController : MonoBehaviour
 
                     if (ledge.Direction == ledgeTrigger.TriggerDirection.Right)
                     {
-                        ldgRayDiff = new Vector3(1f, 0, 0); 
+                        ledgeTestRayDir = new Vector3(1f, 0, 0); 
                         ledgeTestRayOrigin = new Vector3(
                             hit.point.x - .1f,
                             hit.point.y + 0.1f,
                             hit.point.z + 0f);
 
                     } else {
-                        ldgRayDiff = new Vector3(-1f, 0, 0); 
+                        ledgeTestRayDir = new Vector3(-1f, 0, 0); 
                         ledgeTestRayOrigin = new Vector3(
                             hit.point.x + .1f,
                             hit.point.y + .1f,
@@ -772,7 +772,7 @@ public class TKThirdPersonController : MonoBehaviour
                     // Anything within 0.4 past the hit at that height means the hit lies on a wall
                     // face or the top has no room to land. Only a clear probe marks a jumpable
                     // edge.
-                    if (Physics.Raycast(ledgeTestRayOrigin, ldgRayDiff, out testHit, .4f, layerMask))
+                    if (Physics.Raycast(ledgeTestRayOrigin, ledgeTestRayDir, out testHit, .4f, layerMask))
                     {
                         continue;
                     } else {

@@ -539,7 +539,7 @@ public class TKThirdPersonController_012613 : MonoBehaviour {
 						ledge.CanJump = true;
 						ledge.Distance = extremeHitInfo.distance;
 						// The stored extreme hit came from the previous ray, one degree higher.
-						ledge.Angle = (int)currentAngle + 1;
+						ledge.Angle = currentAngle + 1;
 						ledge.HitObject = extremeHitInfo.collider.transform;
 					}
 					
@@ -681,11 +681,11 @@ public class TKThirdPersonController_012613 : MonoBehaviour {
 		
 		if (!IsGrounded())
 		{
-			Vector3 moveDirectionY = moveDelta;
-			moveDirectionY.y = 0;
+			Vector3 xzMove = moveDelta;
+			xzMove.y = 0;
 			// The threshold keeps LookRotation from getting a near-zero vector.
-			if (moveDirectionY.sqrMagnitude > 0.001)
-				transform.rotation = Quaternion.LookRotation(moveDirectionY);
+			if (xzMove.sqrMagnitude > 0.001)
+				transform.rotation = Quaternion.LookRotation(xzMove);
 		}
 		else
 		{

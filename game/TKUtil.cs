@@ -88,7 +88,7 @@ public static class TKUtil
     /// </summary>
     public static string LoadStreamingAsset( string filename )
     {
-        string path = string.Empty;
+        string text = string.Empty;
 
         try
         {
@@ -105,33 +105,33 @@ public static class TKUtil
                 {
                 }
 
-                path = www.text;
+                text = www.text;
             }
             else
             {
                 // for standalone players and the editor
-                path = File.ReadAllText(filePath);
+                text = File.ReadAllText(filePath);
             }
         }
         catch (Exception)
         {
             // Any failure returns the literal "error" instead of throwing, so callers must check
             // the returned text.
-            path = "error";
+            text = "error";
         }
 
-        return path;
+        return text;
     }
 	
 	public static Transform PickGameObject(Vector2 screenPos, LayerMask hitLayer)
 	{
-	  Ray hitPoint = Camera.main.ScreenPointToRay(screenPos);
+	  Ray ray = Camera.main.ScreenPointToRay(screenPos);
 	  const float CAST_RADIUS = 0.5f;
 	  
 	  RaycastHit hitInfo;
 	  // A sphere cast with radius 0.5 and length 100 makes small objects easier to touch than a
 	  // thin ray would.
-	  if (!Physics.SphereCast(hitPoint, CAST_RADIUS, out hitInfo, 100, hitLayer))
+	  if (!Physics.SphereCast(ray, CAST_RADIUS, out hitInfo, 100, hitLayer))
 			return null;
 
 	  return hitInfo.transform;
@@ -139,12 +139,10 @@ public static class TKUtil
 	
 	public static Vector3 GetWorldPos(Vector2 screenPos)
 	{
-		Vector3 worldPos;
-		Ray hitPoint = Camera.main.ScreenPointToRay(screenPos);
+		Ray ray = Camera.main.ScreenPointToRay(screenPos);
 		// Intersects the ray with the z = 0 plane; a ray parallel to that plane divides by zero.
-		float basePlaneDistance = -hitPoint.origin.z / hitPoint.direction.z;
-		worldPos = hitPoint.GetPoint(basePlaneDistance);
-		return worldPos;
+		float basePlaneDistance = -ray.origin.z / ray.direction.z;
+		return ray.GetPoint(basePlaneDistance);
 	}
 	
 	public static float NoEase( float t, float d )

@@ -34,16 +34,16 @@ public class TKWater : TKElemental
         if (other.gameObject.layer == LayerMask.NameToLayer("Moveable") ||
             other.gameObject.layer == LayerMask.NameToLayer("Flammable"))
         {
-            RaycastHit rayCheck; ;
-            Vector3 forceOrigin = this.transform.position;
-            Vector3 forceDirection = (other.transform.position - forceOrigin).normalized;
+            RaycastHit rayCheck;
+            Vector3 rayOrigin = this.transform.position;
+            Vector3 rayDirection = (other.transform.position - rayOrigin).normalized;
             // just for testing
-            Debug.DrawRay(forceOrigin, forceDirection, Color.yellow, 30);
+            Debug.DrawRay(rayOrigin, rayDirection, Color.yellow, 30);
 
             // Casts an 8-unit ray from the water toward the collider's centre, hitting only the
             // Moveable and Flammable layers. The first such object along the line is checked,
             // which may not be the one in the trigger.
-            if (Physics.Raycast(forceOrigin, forceDirection, out rayCheck, 8f,
+            if (Physics.Raycast(rayOrigin, rayDirection, out rayCheck, 8f,
                                 (1 << LayerMask.NameToLayer("Moveable")) + (1 << LayerMask.NameToLayer("Flammable"))))
             {
                 // check moveable objects

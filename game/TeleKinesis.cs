@@ -205,10 +205,10 @@ public class TeleKinesis : MonoBehaviour
 		Vector3 rayOrigin = new Vector3(rigidbody.collider.bounds.min.x - 0.2f, rigidbody.collider.bounds.max.y + 0.4f, 0f);
 		float rayDistance = (rigidbody.collider.bounds.max.x + 0.2f) - (rigidbody.collider.bounds.min.x - 0.2f);
 
-		Vector3 _rayOrientation = new Vector3(1, 0, 0);
+		Vector3 rayDirection = new Vector3(1, 0, 0);
 		
 		Debug.DrawLine (rayOrigin, new Vector3 (rayOrigin.x + rayDistance, rayOrigin.y, rayOrigin.z), Color.red, 10.0f);
-		if(Physics.Raycast (rayOrigin, _rayOrientation, out hitInfo, rayDistance)) {
+		if(Physics.Raycast (rayOrigin, rayDirection, out hitInfo, rayDistance)) {
 			if (hitInfo.transform.tag == "Player") {
 			return;
 			}
@@ -319,8 +319,8 @@ public class TeleKinesis : MonoBehaviour
 				Vector3 rayOrigin = new Vector3(rigidbody.collider.bounds.min.x - 0.2f, rigidbody.collider.bounds.max.y + 0.4f, 0f);
 				float rayDistance = (rigidbody.collider.bounds.max.x + 0.2f) - (rigidbody.collider.bounds.min.x - 0.2f);
 
-				Vector3 _rayOrientation = new Vector3(1, 0, 0);
-				if(Physics.Raycast(rayOrigin, _rayOrientation, out hitResult, rayDistance)) {
+				Vector3 rayDirection = new Vector3(1, 0, 0);
+				if(Physics.Raycast(rayOrigin, rayDirection, out hitResult, rayDistance)) {
 					if (hitResult.transform.tag == "Player") {
 						// Dropping a crate onto the player standing on it releases it, refunding
 						// energy.
