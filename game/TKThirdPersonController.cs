@@ -705,7 +705,7 @@ public class TKThirdPersonController : MonoBehaviour
 
             float rayLength = 1.5f * jumpHeight;
             // Skips layer 2, Unity's Ignore Raycast layer.
-            int layerMask = ~(1 << 2);
+            int layerMask = Physics.DefaultRaycastLayers;
             if (Physics.Raycast(ldgRayOrigin, ldgRayDir, out hit, rayLength, layerMask))
             {
                 if (hit.transform == transform)

@@ -516,7 +516,7 @@ public class TKThirdPersonController_012613 : MonoBehaviour {
 			float distance = jumpHeight + Mathf.Abs((.5f) - ((1f * Mathf.Abs(currentAngle))/180));
 			
 			// Ignore the Ignore Raycast layer
-			if(Physics.Raycast(position, direction, out hitInfo, distance, ~(1 << 2)))
+			if(Physics.Raycast(position, direction, out hitInfo, distance, Physics.DefaultRaycastLayers))
 			{	
 				// If we hit the player, continue
 				if(hitInfo.transform == transform)
